@@ -1,0 +1,16 @@
+namespace Models
+{
+    using System.Runtime.CompilerServices;
+
+    public class T_OtherFileType
+    {
+        /// <summary>
+        /// Kind of other document, by id, code and name.
+        /// </summary>
+        public string zzid { get; set; }
+
+        public string zzbh { get; set; }
+
+        public string zzname { get; set; }
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Web;
+using System.IO;
+using System.Threading;
+
+/// <summary>
+/// Hourly cleanup of ZipFolder: removes files whose name date is at least one day old.
+/// </summary>
+public class ZipDeletePer
+{
+    private class KeyValueModel
+    {
+        internal string Key { get; set; }
+
+        internal string Value { get; set; }
+
+        internal KeyValueModel() { }
+
+        internal KeyValueModel(string key,string value)
+        {
+            Key = key;
+            Value = value;
+        }
+    }
+
+    private static Timer ti;
+    private static TimerCallback hi;
+
+    public static void Start()
+    {
+        // The timer is kept in a static field so it stays referenced and keeps firing.
+        ti = new Timer((d) =>
+        {
+            DateTime d2 = DateTime.Now.AddDays(-1);
+
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZipFolder");
+            if (Directory.Exists(path))
+            {
+                DirectoryInfo info = new DirectoryInfo(path);
+                foreach (FileInfo fileinfo in info.GetFiles())
+                {
+                    try
+                    {
+                        // Expects names like "x_date.txt"; the part after the first underscore
+                        // must parse as a date. Names without an underscore or with an unparsable
+                        // date throw and are skipped by the empty catch.
+                        string fileName = fileinfo.Name.Replace(".txt", "").Split('_')[1];
+                        if (DateTime.Parse(fileName) <= d2)
+                        {
+                            fileinfo.Delete();
+                        }
+                    }
+                    catch { }
+                }
+            }
+        });
+
+        // First run is immediate (due time 0), then every 3,600,000 ms, i.e. once an hour.
+        ti.Change(0, 3600000);
+    }
+
+    public static void Write(string title, string msg)
+    {
+    }
+}

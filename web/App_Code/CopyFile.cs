@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Web;
-using Utils.Common.Tool;
-using Utils.Common.Model;
+using ICSharpCode.SharpZipLib.Checksum;
 
 
 public class ZipHelperForPic

@@ -150,6 +150,7 @@ using SqlSugar;
                     Models.mchk_hz hz = new mchk_hz();
                     hz.is_sm = "是";
                     hz.is_smwc = isEnd;
+                    helper.Helper.Updateable<mchk_hz>(hz).UpdateColumns(a => new { a.is_sm, a.is_smwc }).Where(a => a.yjbh == obj.yjbh).ExecuteCommand();
                     // The file is saved before the insert, so it stays on disk even when the
                     // insert affects no rows.
                     if (res > 0)

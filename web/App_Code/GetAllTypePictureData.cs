@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Drawing;
-using Model;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib;
-using Dal;
 using SqlSugar;
 
 public class GetAllTypePictureData

@@ -1,10 +1,8 @@
-using Maticsoft.BLL;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Web;
-using Utils.Common.Encrypt;
 
 public class GetModelHelper
 {
@@ -119,7 +117,7 @@ public class GetModelHelper
         Ini fh = new Ini(filePath);
         string code = fh.ReadValue("Setting", ip);
         code = rNum.Replace(url, code);
-        code = code.Replace("/", @"\");
+        code = code.Replace('/', Path.DirectorySeparatorChar);
         return code;
     }
 

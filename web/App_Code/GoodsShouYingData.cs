@@ -101,7 +101,7 @@ using System.Web;
             // Every certificate type is listed, even those with no images, which get a count of 0;
             // type codes are trimmed on both sides before they are compared.
             var c = picList.Where(b => b.tplx.Trim() == a.zzbh.Trim()).Count();
-            return new el<int, string, string, string>(c, a.zzbh, a.zzid, a.zzname);
+            return new { ok = c, zzbh = a.zzbh, zzid = a.zzid, zzname = a.zzname };
 
         }).ToList();
         return model;
@@ -251,7 +251,7 @@ using System.Web;
             //返回处理后的图片路径
             return model.Select(a =>
             {
-                return new ag<string>(ip + a.bhurl);
+                return new { path = ip + a.bhurl };
 
             }).ToList();
         }

@@ -19,4 +19,13 @@ public class HttpHelper
         }
         return null;
     }
+
+    /// <summary>
+    /// Writes a handler's answer as JSON {Code, Message, Data}; Code is Error when ok is false.
+    /// </summary>
+    public static void WriteResult(HttpContext context, bool ok, string msg, object data)
+    {
+        context.Response.ContentType = "application/json";
+        context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(new { Code = ok ? EResultCode.Success : EResultCode.Error, Message = msg, Data = data }));
+    }
 }

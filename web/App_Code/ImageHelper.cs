@@ -47,8 +47,9 @@ public class ImageHelper
     /// <param name="ePicture">印章类型</param>
     /// <param name="imgName">生成的图片文件名</param>
     /// <param name="isyz">是否印章</param>
+    /// <param name="folder">存放的文件夹，默认CopyFile</param>
     /// <returns>返回图片生成地址</returns>
-    public string AddWaterPic(Image picOld, EYinZhangType ePicture, string imgName, bool isyz)
+    public string AddWaterPic(Image picOld, EYinZhangType ePicture, string imgName, bool isyz, string folder = null)
     {
         string strPicPath = "";
         string pictureFolder = "";
@@ -73,6 +74,7 @@ public class ImageHelper
             default:
                 break;
         }
+        pictureFolder = folder ?? pictureFolder;
         string webPath = System.Web.HttpContext.Current.Server.MapPath("~/");
         string physicalPath = System.IO.Path.Combine(webPath, pictureFolder);
         //物理路径

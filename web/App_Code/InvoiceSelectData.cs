@@ -265,7 +265,7 @@ public class InvoiceSelectData
             GetModelHelper getModelHelper = new GetModelHelper();
             string ip = getModelHelper.ReturnIp();
             ip = ip + "fpPic/";
-            var list = linklist.Select(a => new cv<string>(ip + a.phurl)).ToList();
+            var list = linklist.Select(a => new { path = ip + a.phurl }).ToList();
             return list;
         }
 

@@ -135,7 +135,7 @@ public enum EPicType
     /// Here FaPiao is 2 and SuiHuoTongXing is 1, the reverse of the fp and shtx order in EImgType
     /// and EPictureType.
     /// </summary>
-    Zjbg = 0,
+    ZhengJian = 0,
     SuiHuoTongXing = 1,
     FaPiao = 2,
 }

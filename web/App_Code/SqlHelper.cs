@@ -71,15 +71,23 @@ using System.Collections.Specialized;
         }
 
         /// <summary>
-        /// True only when the upload is strictly smaller than the free space on the drive holding
-        /// the application root. A path without ':' makes IndexOf return -1 and Substring throw.
+        /// True only when the upload is strictly smaller than the free space on the drive (or the
+        /// mount) holding the application root.
         /// </summary>
         public bool isFull(HttpPostedFile file)
         {
 
             string BaseDir = System.Web.HttpRuntime.AppDomainAppPath;//磁盘路径
-            string pan = BaseDir.Substring(0, BaseDir.IndexOf(":"));//判断磁盘的盘符
-            long disk = GetHardDiskFreeSpace(pan);//获取磁盘剩余空间
+            long disk = 0;//获取程序所在磁盘（或挂载点）剩余空间
+            int best = -1;
+            foreach (System.IO.DriveInfo drive in System.IO.DriveInfo.GetDrives())
+            {
+                if (drive.Name.Length > best && BaseDir.StartsWith(drive.Name, StringComparison.OrdinalIgnoreCase))
+                {
+                    best = drive.Name.Length;
+                    disk = drive.TotalFreeSpace;
+                }
+            }
 
 
             int buffLength2int = file.ContentLength;//上传文件大小

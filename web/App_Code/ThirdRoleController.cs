@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
-using ThirdPartyVehicleAuthorityOnline.Models;
+using Models;
 
 /// <summary>
 /// ThirdRoleController 的摘要说明

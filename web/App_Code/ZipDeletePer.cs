@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading;
 
 /// <summary>
-/// Hourly cleanup of ZipFolder: removes files whose name date is at least one day old.
+/// Hourly cleanup of ZipFolder: removes zips whose name time is at least one day old.
 /// </summary>
 public class ZipDeletePer
 {
@@ -41,11 +41,11 @@ public class ZipDeletePer
                 {
                     try
                     {
-                        // Expects names like "x_date.txt"; the part after the first underscore
-                        // must parse as a date. Names without an underscore or with an unparsable
-                        // date throw and are skipped by the empty catch.
-                        string fileName = fileinfo.Name.Replace(".txt", "").Split('_')[1];
-                        if (DateTime.Parse(fileName) <= d2)
+                        // Expects names like "x_yyyyMMddHHmmssfff.zip" (GetImageData); names
+                        // without an underscore or with an unparsable time throw and are skipped
+                        // by the empty catch.
+                        string fileName = Path.GetFileNameWithoutExtension(fileinfo.Name).Split('_')[1];
+                        if (DateTime.ParseExact(fileName, "yyyyMMddHHmmssfff", null) <= d2)
                         {
                             fileinfo.Delete();
                         }

@@ -151,9 +151,7 @@ public class RoleHelperData
     public bool DelUserFromRole(string[] dzyidArr, int roleId)
     {
         SqlHelper helper = new SqlHelper();
-        // The filter uses only the user ids, so their memberships in every role are removed, not
-        // just roleId's.
-        int count = helper.Helper.Deleteable<T_RoleAndUser>().Where(a => dzyidArr.Contains(a.Dzyid)).ExecuteCommand();
+        int count = helper.Helper.Deleteable<T_RoleAndUser>().Where(a => a.Jsid == roleId && dzyidArr.Contains(a.Dzyid)).ExecuteCommand();
         return count > 0;
     }
 

@@ -57,10 +57,10 @@ public  class ThirdRequestData
             .Select((d, e) => new { d.djbh, d.djbs, d.rq, d.ywy, d.bm, e.dwmch }
             ).ToPageList(pageIndex, pageSize, ref total);
         var djbhList = list.Select(d => d.djbh);
-        // The right join starts from the outbound detail lines of the page's documents. Each line
-        // that has a matching product and batch adds rows tagged with its document number, and
+        // The inner join pairs the outbound detail lines of the page's documents with their images:
+        // each image of a line's product and batch adds a row tagged with its document number, and
         // imgnum counts those rows per document.
-        var imgList =helper.Helper.Queryable<sphwimg,pf_ckmx>((d,e)=>new object[] { JoinType.Right, d.spid==e.spid&&d.spph==e.pihao2 }).Where((d,e)=>djbhList.Contains(e.djbh)).Select((d,e)=>new { d.phurl, e.djbh }).ToList();
+        var imgList =helper.Helper.Queryable<sphwimg,pf_ckmx>((d,e)=>new object[] { JoinType.Inner, d.spid==e.spid&&d.spph==e.pihao2 }).Where((d,e)=>djbhList.Contains(e.djbh)).Select((d,e)=>new { d.phurl, e.djbh }).ToList();
         return list.Select(d => new
         {
             djbh = d.djbh.Trim(),
@@ -109,7 +109,7 @@ public  class ThirdRequestData
             .Select((d, e) => new { d.djbh, d.djbs, d.rq, d.ywy, d.bm, e.dwmch }
             ).ToPageList(pageIndex, pageSize, ref total);
         var djbhList = list.Select(d => d.djbh);
-        var imgList = helper.Helper.Queryable<fapiaoimg, pf_ckmx>((d, e) => new object[] { JoinType.Right, d.spid == e.spid && d.pihao == e.pihao }).Where((d, e) => djbhList.Contains(e.djbh)).Select((d, e) => new { d.phurl, e.djbh }).ToList();
+        var imgList = helper.Helper.Queryable<fapiaoimg, pf_ckmx>((d, e) => new object[] { JoinType.Inner, d.spid == e.spid && d.pihao == e.pihao }).Where((d, e) => djbhList.Contains(e.djbh)).Select((d, e) => new { d.phurl, e.djbh }).ToList();
         return list.Select(d => new
         {
             djbh = d.djbh.Trim(),
@@ -160,7 +160,7 @@ public  class ThirdRequestData
             .Select((d, e) => new { d.djbh, d.djbs, d.rq, d.ywy, d.bm, e.dwmch }
             ).ToPageList(pageIndex, pageSize, ref total);
         var djbhList = list.Select(d => d.djbh);
-        var imgList = helper.Helper.Queryable<T_Shtximg, pf_ckmx>((d, e) => new object[] { JoinType.Right, d.spid == e.spid && d.pihao == e.pihao }).Where((d, e) => djbhList.Contains(e.djbh)).Select((d, e) => new { d.phurl, e.djbh }).ToList();
+        var imgList = helper.Helper.Queryable<T_Shtximg, pf_ckmx>((d, e) => new object[] { JoinType.Inner, d.spid == e.spid && d.pihao == e.pihao }).Where((d, e) => djbhList.Contains(e.djbh)).Select((d, e) => new { d.phurl, e.djbh }).ToList();
         return list.Select(d => new
         {
             djbh = d.djbh.Trim(),

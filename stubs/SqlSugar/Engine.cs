@@ -272,7 +272,7 @@ namespace SqlSugar
             if (mi.Name == "Contains" && mi.DeclaringType != typeof(string) && c.Arguments.Count == (c.Object == null ? 2 : 1))
             {
                 var coll = c.Object ?? c.Arguments[0];
-                if (typeof(IEnumerable).IsAssignableFrom(coll.Type))
+                if (typeof(IEnumerable).IsAssignableFrom(coll.Type) && coll.Type != typeof(string))
                     return Expression.Call(typeof(Sql).GetMethod("In"), Expression.Convert(Visit(coll), typeof(IEnumerable)), Box(c.Arguments[c.Arguments.Count - 1]));
             }
             if (c.Object == null) return base.VisitMethodCall(c);

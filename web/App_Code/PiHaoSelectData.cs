@@ -125,7 +125,7 @@ public class PiHaoSelectData
                 {
                     pihao = d.pihao2,
                     count = imgList.Count(img => img.spph.Trim() == d.pihao2.Trim()),
-                    rq = d.pihao2,
+                    rq = d.rq,
                     pihao2 = d.pihao,
                     dwmch = mcName
                 };

@@ -9,7 +9,7 @@ RUN=$ROOT/.run
 PORT=8080
 
 install() {
-    local pkgs="mono-devel mono-fastcgi-server4 libgdiplus nginx-light mariadb-server gcc"
+    local pkgs="mono-devel mono-fastcgi-server4 libgdiplus nginx-light mariadb-server gcc curl"
     if ! dpkg -s $pkgs >/dev/null 2>&1; then
         apt-get update
         DEBIAN_FRONTEND=noninteractive apt-get install -y $pkgs

@@ -21,6 +21,22 @@ public class HttpHelper
     }
 
     /// <summary>
+    /// True when the request is a multipart post, i.e. an upload.
+    /// </summary>
+    public static bool IsUpload(HttpContext context)
+    {
+        return (context.Request.ContentType ?? "").StartsWith("multipart/", System.StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// Turns posted form fields (see GetKeyValue) into a model whose property names they carry; null stays null.
+    /// </summary>
+    public static T FormModel<T>(System.Collections.Generic.Dictionary<string, string> form)
+    {
+        return form == null ? default(T) : Newtonsoft.Json.JsonConvert.DeserializeObject<T>(Newtonsoft.Json.JsonConvert.SerializeObject(form));
+    }
+
+    /// <summary>
     /// Writes a handler's answer as JSON {Code, Message, Data}; Code is Error when ok is false.
     /// </summary>
     public static void WriteResult(HttpContext context, bool ok, string msg, object data)

@@ -2,7 +2,7 @@
 
 using System;
 using System.Web;
-using Newtonsoft.Json;
+using System.Collections.Generic;
 
 /// <summary>
 /// 单位首营：客户分类、客户、资质分类、资质图片（查看、盖章导出、上传、删除）
@@ -17,13 +17,12 @@ public class DanWeiHandler : IHttpHandler
         try
         {
             // 上传为 multipart：字段为 dwimg 的属性名及 type、isEnd，文件为 Request.Files[0]
-            string form = "{}";
+            Dictionary<string, string> form = null;
             DanWeiSelect select;
-            if ((context.Request.ContentType ?? "").StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+            if (HttpHelper.IsUpload(context))
             {
-                var values = new SqlHelper().GetKeyValue(context, out msg);
-                form = values == null ? null : JsonConvert.SerializeObject(values);
-                select = form == null ? null : JsonConvert.DeserializeObject<DanWeiSelect>(form);
+                form = new SqlHelper().GetKeyValue(context, out msg);
+                select = HttpHelper.FormModel<DanWeiSelect>(form);
             }
             else
             {
@@ -49,7 +48,7 @@ public class DanWeiHandler : IHttpHandler
                         data = helper.ImportImg(select.yjbh, select.zzbh, select.isYz, out msg);
                         break;
                     case EDanWei.UpLoadPic:
-                        data = helper.UpLoadPic(context, JsonConvert.DeserializeObject<Models.dwimg>(form), select.isEnd, out msg);
+                        data = helper.UpLoadPic(context, HttpHelper.FormModel<Models.dwimg>(form), select.isEnd, out msg);
                         break;
                     case EDanWei.DelPic:
                         data = helper.DelDanWeiPic(select.yjbh, select.wzlj);

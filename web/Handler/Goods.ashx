@@ -2,7 +2,6 @@
 
 using System;
 using System.Web;
-using Newtonsoft.Json;
 
 /// <summary>
 /// 商品首营：商品分类、商品、资质汇总、资质图片（查看、盖章导出、删除）；multipart 提交为上传图片
@@ -16,13 +15,13 @@ public class GoodsHandler : IHttpHandler
         GoodsShouYingData helper = new GoodsShouYingData();
         try
         {
-            if ((context.Request.ContentType ?? "").StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+            if (HttpHelper.IsUpload(context))
             {
                 // 字段为 spimg 的属性名，文件为 Request.Files[0]
                 var values = new SqlHelper().GetKeyValue(context, out msg);
                 if (values != null)
                 {
-                    data = helper.UpLoadPic(context, JsonConvert.DeserializeObject<Models.spimg>(JsonConvert.SerializeObject(values)), out msg);
+                    data = helper.UpLoadPic(context, HttpHelper.FormModel<Models.spimg>(values), out msg);
                 }
             }
             else

@@ -15,7 +15,7 @@ public class InvoiceHandler : IHttpHandler
         string msg;
         object data = null;
         bool ok = false;
-        if ((context.Request.ContentType ?? "").StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+        if (HttpHelper.IsUpload(context))
         {
             Dictionary<string, string> form = new SqlHelper().GetKeyValue(context, out msg);
             if (form != null)

@@ -2,7 +2,6 @@
 
 using System;
 using System.Web;
-using Newtonsoft.Json;
 
 /// <summary>
 /// 其他文件：文件类型、按名称和类型查文件、删除；multipart 提交为上传文件
@@ -16,13 +15,13 @@ public class OtherFilesHandler : IHttpHandler
         OtherFileData helper = new OtherFileData();
         try
         {
-            if ((context.Request.ContentType ?? "").StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
+            if (HttpHelper.IsUpload(context))
             {
                 // 字段为 T_OtherFile 的属性名，文件为 Request.Files[0]
                 var values = new SqlHelper().GetKeyValue(context, out msg);
                 if (values != null)
                 {
-                    data = helper.UploadFile(context, JsonConvert.DeserializeObject<Models.T_OtherFile>(JsonConvert.SerializeObject(values)), out msg);
+                    data = helper.UploadFile(context, HttpHelper.FormModel<Models.T_OtherFile>(values), out msg);
                 }
             }
             else

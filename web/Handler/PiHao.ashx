@@ -13,7 +13,7 @@ public class PiHaoHandler : IHttpHandler
         string msg;
         object data = null;
         bool ok = false;
-        if (context.Request.ContentType.StartsWith("multipart/form-data"))
+        if (HttpHelper.IsUpload(context))
         {
             Upload(context);
             return;
@@ -91,26 +91,11 @@ public class PiHaoHandler : IHttpHandler
         Dictionary<string, string> form = new GetModelHelper().GetKeyValue(context, out msg);
         if (form != null)
         {
-            Models.sphwimg img = new Models.sphwimg
-            {
-                dzyid = Field(form, "dzyid"),
-                rq = Field(form, "rq"),
-                spph = Field(form, "spph"),
-                phurl = Field(form, "phurl"),
-                ontime = Field(form, "ontime"),
-                spid = Field(form, "spid"),
-                oldurl = Field(form, "oldurl"),
-                wzlj = Field(form, "wzlj")
-            };
-            ok = new PiHaoSelectData().UpLoadPiHaoImg(context, img, Field(form, "issmwc"), out msg);
+            string isEnd;
+            form.TryGetValue("issmwc", out isEnd);
+            ok = new PiHaoSelectData().UpLoadPiHaoImg(context, HttpHelper.FormModel<Models.sphwimg>(form), isEnd, out msg);
         }
         HttpHelper.WriteResult(context, ok, msg, null);
-    }
-
-    private static string Field(Dictionary<string, string> form, string key)
-    {
-        string value;
-        return form.TryGetValue(key, out value) ? value : null;
     }
 
     public bool IsReusable

@@ -62,10 +62,12 @@ public class StaffTests
         SeedRole("", id);
         var r = site.PostJson(Login, new { Type = "ChangePwd", dzyid = id, pwd = "bad", newPwd = "pw2" });
         Assert.Equal(0, (int)r["Data"]);
+        Ok(r, 1);
         Assert.Equal("pw1", Site.Scalar("SELECT kl FROM cb_User WHERE dzyid=@p0", id));
 
         r = site.PostJson(Login, new { Type = "ChangePwd", dzyid = id, pwd = "pw1", newPwd = "pw2" });
         Assert.Equal(1, (int)r["Data"]);
+        Ok(r);
         Assert.Equal("pw2", Site.Scalar("SELECT kl FROM cb_User WHERE dzyid=@p0", id));
         Ok(site.PostJson(Login, new { Type = "Login", lgname = id, pwd = "pw2" }), 0, "登录成功");
         Ok(site.PostJson(Login, new { Type = "Login", lgname = id, pwd = "pw1" }), 1);

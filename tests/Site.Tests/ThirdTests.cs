@@ -94,10 +94,12 @@ public class ThirdTests
         var site = new Site();
         var wrong = site.PostJson("Handler/ThirdLogin.ashx", new { Type = 2, lgname = u, pwd = "bad", newPwd = "new" });
         Assert.Equal(0, (int)wrong["Data"]!);
+        Assert.Equal(1, (int)wrong["Code"]!);
         Assert.Equal("pw", Site.Scalar("SELECT Password FROM T_ThirdRole WHERE UserName=@p0", u));
 
         var ok = site.PostJson("Handler/ThirdLogin.ashx", new { Type = 2, lgname = u, pwd = "pw", newPwd = "new" });
         Assert.Equal(1, (int)ok["Data"]!);
+        Assert.Equal(0, (int)ok["Code"]!);
         Assert.Equal("new", Site.Scalar("SELECT Password FROM T_ThirdRole WHERE UserName=@p0", u));
         Assert.Equal(0, (int)Login(site, u, "new")["Code"]!);
     }

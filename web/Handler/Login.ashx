@@ -23,7 +23,7 @@ public class LoginHandler : IHttpHandler
                     break;
                 case ELogin.ChangePwd:
                     data = helper.ChangePwd(select.pwd, select.newPwd, select.dzyid);
-                    ok = true;
+                    ok = (int)data == 1;
                     break;
                 default:
                     msg = "unknown type";

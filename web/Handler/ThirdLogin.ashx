@@ -32,7 +32,7 @@ public class ThirdLoginHandler : IHttpHandler, IRequiresSessionState
                     break;
                 case ELogin.ChangePwd:
                     data = role.ChangePwd(select.pwd, select.newPwd, select.lgname);
-                    ok = true;
+                    ok = (int)data == 1;
                     break;
                 default:
                     msg = "unknown type";

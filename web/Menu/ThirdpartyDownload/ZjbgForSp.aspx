@@ -22,9 +22,9 @@
         <button type="button" onclick="search(page + 1)">下一页</button>
     </div>
     <script>
-        var page = 1, pageSize = 20;
+        var page = 1, pages = 1, pageSize = 20;
         function search(p) {
-            if (p < 1) return;
+            if (p < 1 || p > pages) return;
             var body = {
                 type: "3", pageIndex: p, pageSize: pageSize,
                 spmch: document.getElementById("spmch").value,
@@ -55,7 +55,8 @@
                         });
                         tbody.appendChild(tr);
                     });
-                    document.getElementById("pager").textContent = page + " / " + Math.max(1, Math.ceil(r.Data.total / pageSize)) + " (" + r.Data.total + ")";
+                    pages = Math.max(1, Math.ceil(r.Data.total / pageSize));
+                    document.getElementById("pager").textContent = page + " / " + pages + " (" + r.Data.total + ")";
                 });
         }
     </script>

@@ -136,6 +136,7 @@ public class LicenceTests
         Ok(site.PostJson("Handler/Goods.ashx", new { type = 6, spid, wzlj = url }));
         Assert.Equal("0", Site.Scalar("SELECT COUNT(*) FROM spimg WHERE spid=@p0", spid));
         Assert.False(File.Exists(file));
+        Assert.False((bool)site.PostJson("Handler/Goods.ashx", new { type = 6, spid, wzlj = url })["Data"]);
     }
 
     JsonNode ZiZhi(object fields) => site.PostForm("Handler/ZiZhi.ashx", fields);
@@ -192,6 +193,10 @@ public class LicenceTests
         foreach (var n in names)
             Ok(site.PostForm("Handler/OtherFiles.ashx", new { FileName = n, RiQi = "2024-05-01", OnTime = "09:00", FilePath = "http://127.0.0.1:8080/OtherFiles/" + n, Dzyid = user, Flbh = flbh }, n, new byte[] { 7 }));
         Assert.All(names, n => Assert.True(File.Exists(Path.Combine(Site.Root, "OtherFiles", n))));
+        // a file picked with its folder (a folder upload names it "folder/name") lands in OtherFiles
+        var inFolder = Site.Unique("wj") + ".txt";
+        Ok(site.PostForm("Handler/OtherFiles.ashx", new { FileName = inFolder, Dzyid = user, Flbh = flbh + "d" }, "docs/" + inFolder, new byte[] { 9 }));
+        Assert.True(File.Exists(Path.Combine(Site.Root, "OtherFiles", inFolder)));
         Refused(site.PostForm("Handler/OtherFiles.ashx", new { FileName = names[0], Dzyid = user, Flbh = flbh }, names[0], new byte[] { 8 }), "存在相同名称");
         Assert.Equal("2", Site.Scalar("SELECT COUNT(*) FROM T_OtherFile WHERE Flbh=@p0", flbh));
 
@@ -202,7 +207,9 @@ public class LicenceTests
         var ids = all.Where(r => names.Contains((string)r["FileName"])).Select(r => (int)r["Id"]).ToArray();
         Assert.Equal(2, ids.Length);
 
-        Ok(site.PostJson("Handler/OtherFiles.ashx", new { Type = 1, IdArr = ids, NameArr = names }));
+        // a name that is not one of the deleted rows' files is left alone
+        Ok(site.PostJson("Handler/OtherFiles.ashx", new { Type = 1, IdArr = ids, NameArr = names.Append(inFolder) }));
+        Assert.True(File.Exists(Path.Combine(Site.Root, "OtherFiles", inFolder)));
         Assert.Equal("0", Site.Scalar("SELECT COUNT(*) FROM T_OtherFile WHERE Flbh=@p0", flbh));
         Assert.All(names, n => Assert.False(File.Exists(Path.Combine(Site.Root, "OtherFiles", n))));
         Refused(site.PostJson("Handler/OtherFiles.ashx", new { Type = 1, IdArr = ids, NameArr = names }), "操作失败");

@@ -100,6 +100,12 @@ public class OrderTests
         Assert.Equal(0, (int)s.PostForm(Inv, new { djbh = o.Jh, dj_sn = "1,2", spid = o.Sp1 + "," + o.Sp2, pihao = o.P1 + "," + o.P2, wzjl, phurl = name, flbh = "1" }, name, Site.Png())["Code"]!);
         Assert.Equal(2, Rows("T_Shtximg", "djbh=@p0 AND wzjl=@p1 AND flbh='1'", o.Jh, wzjl));
         Assert.Equal(0, Rows("fapiaoimg", "djbh=@p0", o.Jh));
+        // another scan under a name already taken, or a file that is no image, is refused
+        Assert.Equal(1, (int)s.PostForm(Inv, new { djbh = o.Jh, dj_sn = "1", spid = o.Sp1, pihao = o.P1, wzjl, phurl = name, flbh = "1" }, name, Site.Png(30, 30))["Code"]!);
+        Assert.Equal(Site.Png(), File.ReadAllBytes(Path.Combine(Site.Root, "upload", name)));
+        Assert.Equal(1, (int)s.PostForm(Inv, new { djbh = o.Jh, dj_sn = "1", spid = o.Sp1, flbh = "1" }, o.Xs + ".txt", new byte[] { 1 })["Code"]!);
+        Assert.False(Has("upload", o.Xs + ".txt"));
+        Assert.Equal(2, Rows("T_Shtximg", "djbh=@p0", o.Jh));
         Assert.Equal(0, Code(Inv, new { Type = 5, Djbh = o.Jh, Wzjl = wzjl, Flbh = "1" }));
         Assert.Equal(0, Rows("T_Shtximg", "djbh=@p0", o.Jh));
         Assert.False(Has("upload", name));
@@ -152,7 +158,7 @@ public class OrderTests
         Assert.Equal(new[] { "zjbgPic/" + o.N("zj1"), "zjbgPic/" + o.N("zj2"), "fpPic/" + o.N("fp") }.Select(u => Ip + u), Col(rows, "wzlj"));
         Assert.All(rows.AsArray(), r => Assert.Equal(("阿莫西林" + o.Sp1, "华北" + o.Sp1, "单位" + o.Dw, o.P1),
             ((string)r!["spmch"]!, (string)r["shengccj"]!, (string)r["dwmch"]!, (string)r["spbh"]!)));
-        Assert.Contains(Ip + "shtxPic/" + o.N("sh"), Col(Data(Print, new { Type = 1, Djbh = o.Xs, ImgTypes = new[] { 2 }, IsYz = "N" }), "wzlj"));
+        Assert.Equal(new[] { Ip + "shtxPic/" + o.N("sh") }, Col(Data(Print, new { Type = 1, Djbh = o.Xs, ImgTypes = new[] { 2 }, IsYz = "N" }), "wzlj"));
         Assert.True(Has("shtxPic", o.N("sh")));
 
         Assert.Equal(0, Code(Print, new { Type = 2, Djbh = o.Xs }));
@@ -203,6 +209,23 @@ public class OrderTests
         Assert.NotEmpty(Directory.GetFiles(folder));
         Assert.Equal(0, (int)Zip("delete", new { Key })["Code"]!);
         Assert.Empty(Directory.GetFiles(folder));
+    }
+
+    [Fact]
+    public void ZipsAskedForAtOnceHoldEachTheirOwnImages()
+    {
+        var orders = new[] { Seed(), Seed() };
+        var names = orders.Select(o => Enumerable.Range(0, 6).Select(i => o.N("m" + i)).ToArray()).ToArray();
+        Directory.CreateDirectory(Path.Combine(Site.Root, "upload"));
+        for (int k = 0; k < 2; k++)
+            foreach (var n in names[k])
+            {
+                File.WriteAllBytes(Path.Combine(Site.Root, "upload", n), Site.Png());
+                Site.Insert("sphwimg", new { spid = orders[k].Sp1, spph = orders[k].P1, phurl = n, wzlj = Base + n });
+            }
+        var asked = orders.Select(o => Task.Run(() => Zip("zjbg", new { Key, Djbh = o.Xs, Isyz = true }))).ToArray();
+        for (int k = 0; k < 2; k++)
+            Assert.Equal(names[k], Entries(asked[k].Result, 829));
     }
 
     [Fact]

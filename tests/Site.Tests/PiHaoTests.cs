@@ -84,6 +84,9 @@ public class PiHaoTests
         Assert.Equal(0, (int)batches.Single(b => (string)b["pihao"] == s.B2 + "g")["count"]);
         Assert.Equal("单位" + s.Dw, (string)batches[0]["dwmch"]);
         Assert.Equal(s.B1, (string)Assert.Single(Rows(Post(new { type = 1, spid = s.G1, pihao = "", djbh = s.Djbh })))["pihao"]);
+        // a batch with no source unit is listed with no unit name
+        Site.Insert("sphwph", new { spid = s.G1, pihao = s.B1 + "n", pihao2 = s.B1 + "n", rq = "2031-03-07" });
+        Assert.Equal("", (string)Rows(Post(new { type = 1, spid = s.G1, pihao = "", djbh = "" })).Single(b => (string)b["pihao"] == s.B1 + "n")["dwmch"]);
 
         var images = Rows(Post(new { type = 4, spid = s.G1, spph = s.B1 }));
         Assert.Equal(new[] { "b", "a" }, images.Select(i => (string)i["wzlj"]));
@@ -149,17 +152,22 @@ public class PiHaoTests
     {
         var s = Make();
         string Hz() => Site.Scalar("SELECT is_sc FROM jh_rkhz WHERE djbh=@p0", s.Djbh);
-        var res = Post(new { type = 10, spid = s.G1, pihao = s.B1, is_sc = 1 });
+        // an earlier order received the same goods and batch; its line and state stay as they are
+        var earlier = Site.Unique("PJ");
+        Site.Insert("jh_rkhz", new { djbh = earlier, rq = "2031-03-01", dwbh = s.Dw, is_sc = 0 });
+        Site.Insert("jh_rkmx", new { djbh = earlier, dj_sn = 1, rq = "2031-03-01", spid = s.G1, pihao = s.B1, pihao2 = s.B1, is_sc = 0, is_th = "否" });
+        var res = Post(new { type = 10, djbh = s.Djbh, spid = s.G1, pihao = s.B1, is_sc = 1 });
         Assert.Equal(1, (int)res["Data"]["is_sc"]);
         Assert.Equal("1", Hz());
         Assert.Equal("1", Site.Scalar("SELECT is_sc FROM jh_rkmx WHERE djbh=@p0 AND dj_sn=1", s.Djbh));
-        Post(new { type = 10, spid = s.G2, pihao = s.B2, is_sc = 1 });
-        Post(new { type = 10, spid = s.G2, pihao = "R" + s.B2, is_sc = 1 });
+        Assert.Equal("0|0", Site.Scalar("SELECT CONCAT(m.is_sc,'|',h.is_sc) FROM jh_rkmx m JOIN jh_rkhz h ON h.djbh=m.djbh WHERE m.djbh=@p0", earlier));
+        Post(new { type = 10, djbh = s.Djbh, spid = s.G2, pihao = s.B2, is_sc = 1 });
+        Post(new { type = 10, djbh = s.Djbh, spid = s.G2, pihao = "R" + s.B2, is_sc = 1 });
         Assert.Equal("2", Hz());
         foreach (var (g, b) in new[] { (s.G1, s.B1), (s.G2, s.B2), (s.G2, "R" + s.B2) })
-            Post(new { type = 10, spid = g, pihao = b, is_sc = 0 });
+            Post(new { type = 10, djbh = s.Djbh, spid = g, pihao = b, is_sc = 0 });
         Assert.Equal("0", Hz());
-        Assert.Equal(1, (int)Post(new { type = 10, spid = s.G1, pihao = "none", is_sc = 1 })["Code"]);
+        Assert.Equal(1, (int)Post(new { type = 10, djbh = s.Djbh, spid = s.G1, pihao = "none", is_sc = 1 })["Code"]);
 
         Assert.Equal(0, (int)Post(new { type = 11, djbh = s.Djbh, is_sc = 2 })["Code"]);
         Assert.Equal("2", Hz());
@@ -180,6 +188,7 @@ public class PiHaoTests
         Site.Insert("T_Shtximg", new { row.dzyid, row.rq, row.ontime, djbh = s.Djbh, dj_sn = 1, wzjl = "sh" + u });
         Site.Insert("dwimg", new { row.dzyid, row.rq, row.ontime, yjbh = y, wzlj = "dw" + u });
         Site.Insert("spimg", new { row.dzyid, row.rq, row.ontime, spid = s.G1, wzlj = "sp" + u });
+        Site.Exec("UPDATE spkfk SET shengccj=NULL WHERE spid=@p0", s.G1);   // a goods with no maker is found by its name
         foreach (var (type, zjm, link, key) in new[] { (12, s.Name, "wzlj", "zj"), (13, s.Djbh, "wzjl", "fp"), (14, s.Djbh, "wzjl", "sh"), (15, y, "wzlj", "dw"), (16, s.Name, "wzlj", "sp"), (12, "", "wzlj", "zj") })
         {
             var found = Rows(Post(new { type, zjm, startTime = "2031-03-01", endTime = "2031-03-31" })).Where(r => (string)r[link] == key + u);

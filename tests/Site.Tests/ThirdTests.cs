@@ -124,7 +124,8 @@ public class ThirdTests
 
         var roles = Role(new { type = "roles", dwmch = "别家" + u, UserName = "", PageIndex = 1, PageSize = 10 })["Data"]!;
         Assert.Equal(1, (int)roles["total"]!);
-        Assert.Equal(new[] { u + "b", "x", "别家" + u }, new[] { "UserName", "Password", "dwmch" }.Select(k => (string)roles["rows"]![0]![k]!));
+        Assert.Equal(new[] { u + "b", "别家" + u }, new[] { "UserName", "dwmch" }.Select(k => (string)roles["rows"]![0]![k]!));
+        Assert.Null(roles["rows"]![0]!["Password"]);
 
         var units = Role(new { type = "units", dwmch = "单位" + u, zjm = "BJ" + u, PageIndex = 1, PageSize = 10 })["Data"]!;
         Assert.Equal(2, (int)units["total"]!);

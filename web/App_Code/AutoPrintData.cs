@@ -55,10 +55,10 @@ public class AutoPrintData
                             Image im = Image.FromFile(path, true);          //从图像文件创建新Image.
                             // The watermark is always applied; isyz only switches the stamp on
                             // when it is exactly "Y", so "y" or null count as no stamp.
-                            yzHelper.AddWaterPic(im, EPictureType.zjbg, item2.phurl, isyz == "Y");
+                            try { yzHelper.AddWaterPic(im, EPictureType.zjbg, item2.phurl, isyz == "Y"); }
                             // Disposing releases the lock Image.FromFile keeps on the file until
                             // the image is disposed.
-                            im.Dispose();
+                            finally { im.Dispose(); }
                         }
                         // wzlj is overwritten only after its stored path has been used above; the
                         // web address is prefix plus phurl, e.g. prefix + "zjbgPic/" + "a.jpg".
@@ -88,8 +88,8 @@ public class AutoPrintData
                         if (File.Exists(path))
                         {
                             Image im = Image.FromFile(path, true);          //从图像文件创建新Image.
-                            yzHelper.AddWaterPic(im, EPictureType.fp, item2.phurl, isyz == "Y");
-                            im.Dispose();
+                            try { yzHelper.AddWaterPic(im, EPictureType.fp, item2.phurl, isyz == "Y"); }
+                            finally { im.Dispose(); }
                         }
                         item2.wzlj = string.Concat(fpWeb, item2.phurl);
 
@@ -113,8 +113,9 @@ public class AutoPrintData
                     }
                  
                     // If shtxdjbh is empty, In returns no rows; spbh, shengccj and spmch are left
-                    // empty because receipt barcodes are per inbound order, not per product.
-                    var shtx = sqlhelper.Helper.Queryable<Models.T_Shtximg, Models.pf_ckhz, Models.mchk, Models.jh_rkmx, Models.pf_ckmx>((a, b, c, d, e) => a.djbh == d.djbh && b.dwbh == c.dwbh && b.djbh == e.djbh && b.djbh == djbh && d.spid == e.spid && d.pihao == e.pihao).Where((a, b, c, d, e) => d.is_th == "否" && e.is_th == "否").In(a => a.djbh, shtxdjbh).
+                    // empty because receipt barcodes are per inbound order, not per product. The
+                    // grouping gives each image once, however many order lines match.
+                    var shtx = sqlhelper.Helper.Queryable<Models.T_Shtximg, Models.pf_ckhz, Models.mchk, Models.jh_rkmx, Models.pf_ckmx>((a, b, c, d, e) => a.djbh == d.djbh && b.dwbh == c.dwbh && b.djbh == e.djbh && b.djbh == djbh && d.spid == e.spid && d.pihao == e.pihao).Where((a, b, c, d, e) => d.is_th == "否" && e.is_th == "否").In(a => a.djbh, shtxdjbh).GroupBy((a, b, c) => new { a.wzjl, a.phurl, b.djbh, c.dwmch }).
                         Select<AutoPrintResult>((a, b, c) => new AutoPrintResult() { wzlj = a.wzjl, phurl = a.phurl, spbh = "", dwmch = c.dwmch, ckdjbh = b.djbh, shengccj = "", spmch = "" }).ToList();
 
                     string shtxWeb = string.Concat(modelHelper.ReturnIp(), "shtxPic/");       // 替代前缀
@@ -126,8 +127,8 @@ public class AutoPrintData
                         if (File.Exists(path))
                         {
                             Image im = Image.FromFile(path, true);          //从图像文件创建新Image.
-                            yzHelper.AddWaterPic(im, EPictureType.shtx, item2.phurl, isyz=="Y");
-                            im.Dispose();
+                            try { yzHelper.AddWaterPic(im, EPictureType.shtx, item2.phurl, isyz=="Y"); }
+                            finally { im.Dispose(); }
                         }
                         item2.wzlj = string.Concat(shtxWeb, item2.phurl);
 

@@ -50,8 +50,8 @@ public class AutoPrintData_N
                         // The file is opened only to stamp it and is disposed straight after; its
                         // URL is added below whether or not the file exists.
                         var a = Image.FromFile(path, true);
-                        yz.AddWaterPic(a, EPictureType.zjbg, p.phurl,isyz=="Y");
-                        a.Dispose();
+                        try { yz.AddWaterPic(a, EPictureType.zjbg, p.phurl,isyz=="Y"); }
+                        finally { a.Dispose(); }
                     }
 
 
@@ -75,8 +75,8 @@ public class AutoPrintData_N
                     if (System.IO.File.Exists(path))
                     {
                         var a = Image.FromFile(path, true);
-                        yz.AddWaterPic(a, EPictureType.fp, p.phurl,isyz=="Y");
-                        a.Dispose();
+                        try { yz.AddWaterPic(a, EPictureType.fp, p.phurl,isyz=="Y"); }
+                        finally { a.Dispose(); }
                     }
 
                     list.Add(ip + p.phurl);
@@ -108,8 +108,8 @@ public class AutoPrintData_N
                     if (System.IO.File.Exists(path))
                     {
                         var a = Image.FromFile(path, true);
-                        yz.AddWaterPic(a, EPictureType.shtx, p.phurl,isyz=="Y");
-                        a.Dispose();
+                        try { yz.AddWaterPic(a, EPictureType.shtx, p.phurl,isyz=="Y"); }
+                        finally { a.Dispose(); }
                     }
 
                     list.Add(ip + p.phurl);

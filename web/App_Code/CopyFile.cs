@@ -57,10 +57,17 @@ public class ZipHelperForPic
                 string filePath=fileUrl;
 
                 Image newBitmap = new Bitmap(829,1169);
-                if (File.Exists(filePath))
+                try
                 {
-                    newBitmap = Image.FromFile(filePath, true);
-                    image.AddWaterPic(newBitmap, type, f.FileName,isyz);
+                    if (File.Exists(filePath))
+                    {
+                        newBitmap.Dispose();
+                        newBitmap = Image.FromFile(filePath, true);
+                        image.AddWaterPic(newBitmap, type, f.FileName,isyz);
+                    }
+                }
+                finally
+                {
                     newBitmap.Dispose();
                 }
             }
@@ -68,6 +75,7 @@ public class ZipHelperForPic
         catch (Exception ex)
         {
             Log.Error("文件复制", ex.Message);
+            throw;
         }
     }
 

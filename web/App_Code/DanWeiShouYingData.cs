@@ -96,14 +96,21 @@ using SqlSugar;
                     string path = "";
                     path = ghelper.ReturnPath(p.wzlj);
                     string pic = path;
-                    // The blank 829x1169 bitmap is only a placeholder; when the file exists it is
-                    // replaced without being disposed, and when the file is missing the image is
-                    // skipped and the entry is still returned.
+                    // The blank 829x1169 bitmap is only a placeholder, disposed before the file
+                    // replaces it; when the file is missing the image is skipped and the entry is
+                    // still returned.
                     Image photoImage = new Bitmap(829, 1169);
-                    if (File.Exists(pic))
+                    try
                     {
-                        photoImage = Image.FromFile(pic,true);
-                        yinZhangHelper.AddWaterPic(photoImage, EPictureType.gz,p.bhurl,isYz == "Y");
+                        if (File.Exists(pic))
+                        {
+                            photoImage.Dispose();
+                            photoImage = Image.FromFile(pic,true);
+                            yinZhangHelper.AddWaterPic(photoImage, EPictureType.gz,p.bhurl,isYz == "Y");
+                        }
+                    }
+                    finally
+                    {
                         photoImage.Dispose();
                     }
                 }
@@ -128,7 +135,7 @@ using SqlSugar;
             {
                 SqlHelper helper = new SqlHelper();
                 HttpPostedFile file = httpContext.Request.Files[0];
-                string filename = Path.GetFileName(file.FileName);
+                string filename = Path.GetFileName(file.FileName.Replace('\\', '/'));
                 string serverPath = HttpRuntime.AppDomainAppPath + "\\uploadimg\\";
                 if (!Directory.Exists(serverPath))
                 {
@@ -141,10 +148,14 @@ using SqlSugar;
                     msg = "图片格式不支持，上传失败";
                     isok = false;
                 }
+                else if (File.Exists(serverPath + filename))
+                {
+                    msg = "存在相同名称的图片，请重命名后重新上传";
+                    isok = false;
+                }
                 else if (helper.isFull(file))
                 {
-                    // The file is saved under its own name, so an upload with the same name
-                    // overwrites the earlier file.
+                    // The file is saved under its own name; a name already taken is refused above.
                     file.SaveAs(serverPath + filename);
                     int res = helper.Helper.Insertable(obj).ExecuteCommand();
                     Models.mchk_hz hz = new mchk_hz();
@@ -205,9 +216,11 @@ using SqlSugar;
         public bool DelDanWeiPic(string yjbh,string wzlj)
         {
             SqlHelper helper = new SqlHelper();
-            // First() runs before the delete, so a missing row fails here and nothing is deleted;
-            // the lookup also supplies the path of the file to remove.
+            // First() runs before the delete, so a missing row returns false here and nothing is
+            // deleted; the lookup also supplies the path of the file to remove.
             var p = helper.Helper.Queryable<dwimg>().Where(a => a.yjbh == yjbh && a.wzlj == wzlj).First();
+            if (p == null)
+                return false;
             int res = helper.Helper.Deleteable<dwimg>().Where(a => a.yjbh == yjbh && a.wzlj == wzlj).ExecuteCommand();
             GetModelHelper getModelHelper = new GetModelHelper();
             string path = getModelHelper.ReturnPath(p.wzlj);

@@ -244,8 +244,8 @@ public class GetAllTypePictureData
                                 // image and phurl, and isYz == "Y" is passed as a flag, any other
                                 // value passes false.
                                 img = Image.FromFile(strFileTF, true);
-                                xx.AddWaterPic(img, EPictureType.shtx, model.phurl, isYz == "Y");
-                                img.Dispose();
+                                try { xx.AddWaterPic(img, EPictureType.shtx, model.phurl, isYz == "Y"); }
+                                finally { img.Dispose(); }
                             }
                         }
                         #endregion
@@ -294,8 +294,8 @@ public class GetAllTypePictureData
                             {
                                 img = Image.FromFile(stMapFile, true);
 
-                                helper1.AddWaterPic(img, EPictureType.fp, model.phurl, isYz == "Y");
-                                img.Dispose();
+                                try { helper1.AddWaterPic(img, EPictureType.fp, model.phurl, isYz == "Y"); }
+                                finally { img.Dispose(); }
                             }
                         }
                         #endregion
@@ -341,8 +341,8 @@ public class GetAllTypePictureData
                             {
                                 img = Image.FromFile(stMapFile, true);
 
-                                helper1.AddWaterPic(img, EPictureType.zjbg, model.phurl, isYz == "Y");
-                                img.Dispose();
+                                try { helper1.AddWaterPic(img, EPictureType.zjbg, model.phurl, isYz == "Y"); }
+                                finally { img.Dispose(); }
                             }
                         }
                         #endregion

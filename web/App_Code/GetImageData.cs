@@ -12,18 +12,23 @@ using System.Web;
 /// </summary>
 public class GetImageData
 {
+    private static readonly object zipLock = new object();
+
     private string GetZipfile(List<FileModel> listAll, EYinZhangType num, string fileName, bool isyz, out bool isHave)
     {
         ZipHelperForPic zip = new ZipHelperForPic();
-        zip.CopyFile(listAll, num, isyz);
-        // The copy, zip and delete steps share this one fixed CopyFile folder, so the zip must be
-        // built before the folder is deleted.
-        string fileFolder = HttpRuntime.AppDomainAppPath + @"ZipFolder\";
-        string spFolder = HttpRuntime.AppDomainAppPath + @"CopyFile\";
-        // Zips the copied images into ZipFolder as fileName plus ".zip", matching the path
-        // returned below.
-        zip.ZipDirectory(spFolder, fileFolder, fileName, false);//压缩
-        zip.DeleteFolder(spFolder);
+        // The copy, zip and delete steps share this one fixed CopyFile folder, so one request at a
+        // time runs them, and the zip is built before the folder is deleted.
+        lock (zipLock)
+        {
+            zip.CopyFile(listAll, num, isyz);
+            string fileFolder = HttpRuntime.AppDomainAppPath + @"ZipFolder\";
+            string spFolder = HttpRuntime.AppDomainAppPath + @"CopyFile\";
+            // Zips the copied images into ZipFolder as fileName plus ".zip", matching the path
+            // returned below.
+            zip.ZipDirectory(spFolder, fileFolder, fileName, false);//压缩
+            zip.DeleteFolder(spFolder);
+        }
         // Always true here, because the callers only reach this method after finding at least one
         // image row.
         isHave = true;
@@ -311,7 +316,11 @@ public class GetImageData
     {
         var fileFolder = HttpRuntime.AppDomainAppPath + @"ZipFolder\";
         ZipHelperForPic ziphelp = new ZipHelperForPic();
-        // Clears every zip in ZipFolder, including paths already handed to callers.
-        ziphelp.DeleteFolder(fileFolder);
+        // Clears every zip in ZipFolder, including paths already handed to callers, but not while
+        // a zip is being built.
+        lock (zipLock)
+        {
+            ziphelp.DeleteFolder(fileFolder);
+        }
     }
 }

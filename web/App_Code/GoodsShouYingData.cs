@@ -130,7 +130,7 @@ using System.Web;
             SqlHelper helper = new SqlHelper();
             //获取文件
             HttpPostedFile file = httpContext.Request.Files[0];
-            string fileName = Path.GetFileName(file.FileName);
+            string fileName = Path.GetFileName(file.FileName.Replace('\\', '/'));
             string permanent = HttpRuntime.AppDomainAppPath + "\\" + "uploadsp" + "\\";
             if (!Directory.Exists(permanent))
             {
@@ -145,10 +145,15 @@ using System.Web;
                 msg = "文件格式不支持，上传失败";
                 flag = false;
             }
+            else if (File.Exists(permanent + fileName))
+            {
+                msg = "存在相同名称的图片，请重命名后重新上传";
+                flag = false;
+            }
             else if (helper.isFull(file))
             {
-                // The file is written before the row is inserted; a later file with the same name
-                // overwrites it on disk.
+                // The file is written before the row is inserted; a name already taken is refused
+                // above.
                 file.SaveAs(permanent + fileName);
                 //保存到数据
                 var n = helper.Helper.Insertable<Models.spimg>(obj).ExecuteCommand();
@@ -223,14 +228,20 @@ using System.Web;
                 var str = getModelHelper.ReturnPath(item.wzlj);
                 string path1 = str;
                 // This blank bitmap is used only when the file is missing, and in that case no
-                // watermark is written for the item.
+                // watermark is written for the item; it is disposed before the file replaces it.
                 Image img = new Bitmap(829, 1169);
-                if (File.Exists(path1))
+                try
                 {
-
-                    img = Image.FromFile(path1, true);
-                    // isyz must be exactly "Y" to pass true.
-                    yin.AddWaterPic(img, EPictureType.gz, item.bhurl, isyz == "Y");
+                    if (File.Exists(path1))
+                    {
+                        img.Dispose();
+                        img = Image.FromFile(path1, true);
+                        // isyz must be exactly "Y" to pass true.
+                        yin.AddWaterPic(img, EPictureType.gz, item.bhurl, isyz == "Y");
+                    }
+                }
+                finally
+                {
                     img.Dispose();
                 }
 
@@ -265,6 +276,8 @@ using System.Web;
         SqlHelper helper = new SqlHelper();
         //取图片实体
         var lib = helper.Helper.Queryable<spimg>().Where(a => a.spid == spid && a.wzlj == wzlj).First();
+        if (lib == null)
+            return false;
 
         int n = helper.Helper.Deleteable<spimg>().Where(a => a.spid == spid && a.wzlj == wzlj).ExecuteCommand();
         //获取文件路径

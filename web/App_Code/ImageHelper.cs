@@ -108,11 +108,15 @@ public class ImageHelper
 
         //将原图用该图面输出
         g.DrawImage(picOld, 0, 0, _img_width, _img_height);
+        g.Dispose();
 
         //将水印输出在指定位置
         int _shuiyinwidth = int.Parse(ini.ReadValue("Setting", "imgwidth"));
-        Image _shuiyin_img = Image.FromFile(strPicPath);
-        _shuiyin_img = _shuiyin_img.GetThumbnailImage(_shuiyinwidth, _shuiyinwidth, new Image.GetThumbnailImageAbort(IsTrue), System.IntPtr.Zero);
+        Image _shuiyin_img;
+        using (Image _shuiyin_file = Image.FromFile(strPicPath))
+        {
+            _shuiyin_img = _shuiyin_file.GetThumbnailImage(_shuiyinwidth, _shuiyinwidth, new Image.GetThumbnailImageAbort(IsTrue), System.IntPtr.Zero);
+        }
         Image _yizhang_img = isyz ? _shuiyin_img : new Bitmap(2, 2);
         try
         {
@@ -154,8 +158,13 @@ public class ImageHelper
             Log.Debug("图片加载水印失败", ex.Message);
             return "";
         }
+        finally
+        {
+            b.Dispose();
+            _shuiyin_img.Dispose();
+            _yizhang_img.Dispose();
+        }
 
-        b.Dispose();
         return suffix;
     }
 }

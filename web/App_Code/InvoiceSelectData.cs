@@ -139,7 +139,7 @@ public class InvoiceSelectData
         {
             SqlHelper helper = new SqlHelper();
             HttpPostedFile fileupload = httpContext.Request.Files[0];
-            string picName = Path.GetFileName(fileupload.FileName);
+            string picName = Path.GetFileName(fileupload.FileName.Replace('\\', '/'));
             string floderpath = System.Web.HttpRuntime.AppDomainAppPath + @"upload\"; //filepath 可以自定义
             if (!System.IO.Directory.Exists(floderpath))
             {
@@ -148,6 +148,11 @@ public class InvoiceSelectData
             if (!IsImageFileName(picName))
             {
                 msg = "文件类型不支持，上传失败";
+                result = false;
+            }
+            else if (File.Exists(floderpath + picName))
+            {
+                msg = "存在相同名称的图片，请重命名后重新上传";
                 result = false;
             }
             else if (helper.isFull(fileupload))
@@ -247,10 +252,17 @@ public class InvoiceSelectData
                 path = getModelHelper.ReturnPath(l.wzjl);
                 p = path;
                 image = new System.Drawing.Bitmap(829, 1169);
-                if (File.Exists(p))
+                try
                 {
-                    image = System.Drawing.Image.FromFile(p, true);
-                    yinzhang.AddWaterPic(image, EPictureType.fp, l.phurl, isYz == "Y");
+                    if (File.Exists(p))
+                    {
+                        image.Dispose();
+                        image = System.Drawing.Image.FromFile(p, true);
+                        yinzhang.AddWaterPic(image, EPictureType.fp, l.phurl, isYz == "Y");
+                    }
+                }
+                finally
+                {
                     image.Dispose();
                 }
 
@@ -276,7 +288,7 @@ public class InvoiceSelectData
     /// </summary>
     /// <param name="fileName"></param>
     /// <returns></returns>
-    private static bool IsImageFileName(string fileName)
+    internal static bool IsImageFileName(string fileName)
     {
         string ext = Path.GetExtension(fileName);
         if (string.IsNullOrEmpty(ext))

@@ -9,6 +9,7 @@ using System.IO;
         /// Set once from the first request's context, so first use outside a request throws.
         /// </summary>
         public static string path = HttpContext.Current.Request.PhysicalApplicationPath + "log";
+        private static readonly object locker = new object();
         public static void Debug(string className, string content)
         {
             WriteLog("DEBUG", className, content);
@@ -36,12 +37,15 @@ using System.IO;
             string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
             string fileName = path + "/" + DateTime.Now.ToString("yyyy-MM-dd") + ".log";
-            // Not locked; concurrent writers to the same day's file can collide and throw.
-            StreamWriter sw = File.AppendText(fileName);
+            // Locked, so that concurrent writers to the same day's file take turns.
+            lock (locker)
+            {
+                StreamWriter sw = File.AppendText(fileName);
 
-            string logLine = time + " " + type + " " + className + ": " + content;
-            sw.WriteLine(logLine);
+                string logLine = time + " " + type + " " + className + ": " + content;
+                sw.WriteLine(logLine);
 
-            sw.Close();
+                sw.Close();
+            }
         }
     }

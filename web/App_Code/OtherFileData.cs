@@ -75,7 +75,7 @@ public class OtherFileData
             {
                 System.IO.Directory.CreateDirectory(path);
             }
-            string filename = file.FileName;
+            string filename = System.IO.Path.GetFileName(file.FileName.Replace('\\', '/'));
             file.SaveAs(path + filename);
             int res = sqlHelper.Helper.Insertable(obj).ExecuteCommand();
             msg = res > 0 ? "上传成功" : "上传失败";
@@ -97,12 +97,13 @@ public class OtherFileData
         SqlHelper sqlHelper = new SqlHelper();
         try
         {
+            List<string> rowNames = sqlHelper.Helper.Queryable<T_OtherFile>().Where(a => idArr.Contains(a.Id)).Select(a => a.FileName).ToList();
             int sucessNum = sqlHelper.Helper.Deleteable<T_OtherFile>().In(idArr).ExecuteCommand();
             string path = HttpRuntime.AppDomainAppPath + "OtherFiles\\";
 
             if (sucessNum > 0)
             {
-                foreach (var fileName in fileNameArr)
+                foreach (var fileName in fileNameArr.Where(rowNames.Contains).Select(a => System.IO.Path.GetFileName(a.Replace('\\', '/'))))
                 {
                     if (System.IO.File.Exists(path + fileName))
                     {

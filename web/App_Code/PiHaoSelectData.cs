@@ -119,7 +119,7 @@ public class PiHaoSelectData
         var list = newlLIst.Select(d => batchList.First(batch => batch.pihao == d)).ToList().Where(d => newlLIst.Contains(d.pihao))
             .Select(d =>
             {
-                var fm = mchkList.FirstOrDefault(mc => mc.dwbh.Trim() == d.refdwbh.Trim());
+                var fm = mchkList.FirstOrDefault(mc => d.refdwbh != null && mc.dwbh.Trim() == d.refdwbh.Trim());
                 var mcName = fm == null ? "" : fm.dwmch;
                 return new
                 {
@@ -150,7 +150,7 @@ public class PiHaoSelectData
             var count=helper.Helper.Deleteable<sphwimg>().Where(a => a.spph == spph && a.wzlj == wzlj).ExecuteCommand();
 
             var model = new Models.spkfk();
-            model.is_sm = "否";
+            model.is_sm = helper.Helper.Queryable<sphwimg>().Where(a => a.spid == spid).Count() > 0 ? "是" : "否";
             model.is_smwc = "否";           
             var num=helper.Helper.Updateable<spkfk>(model).UpdateColumns(a => new { a.is_sm, a.is_smwc }).Where(a => a.spid == spid).ExecuteCommand();
             if (count <= 0 || num <= 0)
@@ -196,10 +196,17 @@ public class PiHaoSelectData
                 var url = getModel.ReturnPath(img.wzlj);
                 string imageFilePath = url; //没有盖章的图
                 System.Drawing.Image newImage = new Bitmap(829, 1169);
-                if (System.IO.File.Exists(imageFilePath))
+                try
                 {
-                    newImage = System.Drawing.Image.FromFile(imageFilePath, true);  
-                    helperYz.AddWaterPic(newImage, EPictureType.zjbg, img.phurl,isYz=="Y");
+                    if (System.IO.File.Exists(imageFilePath))
+                    {
+                        newImage.Dispose();
+                        newImage = System.Drawing.Image.FromFile(imageFilePath, true);  
+                        helperYz.AddWaterPic(newImage, EPictureType.zjbg, img.phurl,isYz=="Y");
+                    }
+                }
+                finally
+                {
                     newImage.Dispose();
                 }
             }
@@ -224,7 +231,7 @@ public class PiHaoSelectData
         {
             SqlHelper helper = new SqlHelper();
             var metaFile = httpContext.Request.Files[0];
-            var fileName = Path.GetFileName(metaFile.FileName);
+            var fileName = Path.GetFileName(metaFile.FileName.Replace('\\', '/'));
             //path2是图片的存放路径
             string path2 = System.Web.HttpRuntime.AppDomainAppPath + "upload\\";
             string savePath = Path.GetFullPath(Path.Combine(path2, fileName));
@@ -236,7 +243,12 @@ public class PiHaoSelectData
             {
                 System.IO.Directory.CreateDirectory(path2);
             }
-            if (helper.isFull(metaFile))
+            if (File.Exists(savePath))
+            {
+                result = false;
+                msg = "存在相同名称的图片，请重命名后重新上传";
+            }
+            else if (helper.isFull(metaFile))
             {               
                 metaFile.SaveAs(savePath);
                 helper.Helper.Insertable<sphwimg>(obj).ExecuteCommand();
@@ -268,7 +280,7 @@ public class PiHaoSelectData
         try
         {
             SqlHelper helper = new SqlHelper();
-            var mxModel = helper.Helper.Queryable<jh_rkmx>().First(d => d.spid == mx.spid && d.pihao == mx.pihao);
+            var mxModel = helper.Helper.Queryable<jh_rkmx>().First(d => d.djbh == mx.djbh && d.spid == mx.spid && d.pihao == mx.pihao);
             if (mxModel==null)
             {
                 msg = string.Format("未找到对应{0}/{1}的入库信息",mx.spid,mx.pihao);
@@ -276,7 +288,7 @@ public class PiHaoSelectData
             }
             mxModel.is_sc = mx.is_sc;
             helper.Helper.Updateable<jh_rkmx>(mxModel).UpdateColumns(d => new jh_rkmx { is_sc = mx.is_sc })
-                .Where(d => d.spid == mx.spid && d.pihao == mx.pihao).ExecuteCommand();
+                .Where(d => d.djbh == mx.djbh && d.spid == mx.spid && d.pihao == mx.pihao).ExecuteCommand();
             var mxList = helper.Helper.Queryable<jh_rkmx>().Where(d => d.djbh == mxModel.djbh).ToList();
             var hzModel = helper.Helper.Queryable<jh_rkhz>().First(d => d.djbh == mxModel.djbh);
             if (hzModel == null)

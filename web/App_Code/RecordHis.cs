@@ -25,9 +25,8 @@ public class RecordHis
             if (!(string.IsNullOrWhiteSpace(zjm)&&string.IsNullOrWhiteSpace(sccj)))
             {
                 // Runs only when at least one of zjm and sccj has text. The product must match zjm
-                // by name or by zjm and also have sccj in shengccj, so both conditions apply
-                // together.
-                spidList = sqlHelper.Helper.Queryable<spkfk>().Where(d => (d.spmch.Contains(zjm) || d.zjm.Contains(zjm)) && d.shengccj.Contains(sccj)).Select(d => d.spid).ToList();
+                // by name or by zjm when zjm is given, and have sccj in shengccj when sccj is given.
+                spidList = sqlHelper.Helper.Queryable<spkfk>().Where(d => (SqlFunc.IsNullOrEmpty(zjm) || d.spmch.Contains(zjm) || d.zjm.Contains(zjm)) && (SqlFunc.IsNullOrEmpty(sccj) || d.shengccj.Contains(sccj))).Select(d => d.spid).ToList();
             }
             // Every user is loaded once, so the uploader names can be looked up in memory after
             // the main query runs.
@@ -161,7 +160,7 @@ public class RecordHis
             //获取符合名称的商品列表
             if (!(string.IsNullOrWhiteSpace(zjm) && string.IsNullOrWhiteSpace(sccj)))
             {
-                spidList = sqlHelper.Helper.Queryable<spkfk>().Where(d => (d.spmch.Contains(zjm) || d.zjm.Contains(zjm)) && d.shengccj.Contains(sccj)).Select(d => d.spid).ToList();
+                spidList = sqlHelper.Helper.Queryable<spkfk>().Where(d => (SqlFunc.IsNullOrEmpty(zjm) || d.spmch.Contains(zjm) || d.zjm.Contains(zjm)) && (SqlFunc.IsNullOrEmpty(sccj) || d.shengccj.Contains(sccj))).Select(d => d.spid).ToList();
             }
             var dzyidList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
             if (spidList == null)

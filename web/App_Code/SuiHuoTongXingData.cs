@@ -22,13 +22,23 @@ public class SuiHuoTongXingData
         {
             SqlHelper sH = new SqlHelper();
             HttpPostedFile file = httpContext.Request.Files[0];
-            string fileName = Path.GetFileName(file.FileName);
+            string fileName = Path.GetFileName(file.FileName.Replace('\\', '/'));
             string path = HttpRuntime.AppDomainAppPath + "upload\\";
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
             }
-            if (sH.isFull(file))
+            if (!InvoiceSelectData.IsImageFileName(fileName))
+            {
+                msg = "文件类型不支持，上传失败";
+                reState = false;
+            }
+            else if (File.Exists(path + fileName))
+            {
+                msg = "存在相同名称的图片，请重命名后重新上传";
+                reState = false;
+            }
+            else if (sH.isFull(file))
             {
                 file.SaveAs(path + fileName);
                 int row = sH.Helper.Insertable(fapiao).ExecuteCommand();
@@ -70,13 +80,23 @@ public class SuiHuoTongXingData
             SqlHelper sH = new SqlHelper();
 
             HttpPostedFile file = httpContext.Request.Files[0];
-            string fileName = Path.GetFileName(file.FileName);
+            string fileName = Path.GetFileName(file.FileName.Replace('\\', '/'));
             string path = HttpRuntime.AppDomainAppPath + "upload\\";
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
             }
-            if (sH.isFull(file))
+            if (!InvoiceSelectData.IsImageFileName(fileName))
+            {
+                msg = "文件类型不支持，上传失败";
+                reState = false;
+            }
+            else if (File.Exists(path + fileName))
+            {
+                msg = "存在相同名称的图片，请重命名后重新上传";
+                reState = false;
+            }
+            else if (sH.isFull(file))
             {
                 file.SaveAs(path + fileName);
 

@@ -164,7 +164,7 @@ public class ThirdRole
         SqlHelper context = SqlHelper.GetHelper;
         var list = context.Helper.Queryable<T_ThirdRole, mchk>((t, m) => t.Dwbh == m.dwbh)
             .Where((t,m)=> t.UserName.Contains(select.UserName)&&(m.dwmch.Contains(select.dwmch)||m.zjm.Contains(select.dwmch)))
-             .Select((t, m) => new { t.UserName,t.Password, t.Dwbh, m.dwmch, m.zjm }).ToPageList(select.PageIndex, select.PageSize, ref total);
+             .Select((t, m) => new { t.UserName, t.Dwbh, m.dwmch, m.zjm }).ToPageList(select.PageIndex, select.PageSize, ref total);
 
 
         return list;

@@ -53,11 +53,10 @@ using System.IO;
 
         public static void Compress(Bitmap srcBitMap, string destFile, long level)
         {
-            // If Compress throws, the stream is not closed and the file stays open and partly
-            // written.
-            Stream s = new FileStream(destFile, FileMode.Create);
-
-            Compress(srcBitMap, s, level);
-            s.Close();
+            // The stream is closed even when Compress throws.
+            using (Stream s = new FileStream(destFile, FileMode.Create))
+            {
+                Compress(srcBitMap, s, level);
+            }
         }
     }

@@ -23,7 +23,7 @@ public class YinZhangData
             HttpPostedFile postedFile = context.Request.Files[0];
             // The file name from the client is kept, so an upload with the same name replaces the
             // stored seal.
-            string filename = Path.GetFileName(postedFile.FileName);
+            string filename = Path.GetFileName(postedFile.FileName.Replace('\\', '/'));
             Log.Debug("filename", filename);
             if (!IsImageFileName(filename))
             {

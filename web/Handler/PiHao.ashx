@@ -51,7 +51,7 @@ public class PiHaoHandler : IHttpHandler
                     break;
                 case Etype.UpdateMx:
                     Models.jh_rkhz hz = null;
-                    ok = pihao.UpdateMxSate(new Models.jh_rkmx { spid = select.spid, pihao = select.pihao, is_sc = select.is_sc }, ref hz, out msg);
+                    ok = pihao.UpdateMxSate(new Models.jh_rkmx { djbh = select.djbh, spid = select.spid, pihao = select.pihao, is_sc = select.is_sc }, ref hz, out msg);
                     data = hz;
                     break;
                 case Etype.UpdateHz:

@@ -50,11 +50,9 @@ public class ZipHelperForPic
             
             GetModelHelper helper = new GetModelHelper();
             ImageHelper image = new ImageHelper();
-            string fileUrl;
             foreach (FileModel f in files)
             {
-                fileUrl = helper.ReturnPath(f.Path);
-                string filePath=fileUrl;
+                string filePath = helper.ReturnPath(f.Path);
 
                 Image newBitmap = new Bitmap(829,1169);
                 try
@@ -94,13 +92,13 @@ public class ZipHelperForPic
         if (!Directory.Exists(ZipedPath))
             Directory.CreateDirectory(ZipedPath);
 
-        var outPath = string.IsNullOrEmpty(ZipedFileName) ? ZipedPath + @"\" + new DirectoryInfo(DirectoryToZip).Name + ".zip" : ZipedPath + @"\" + ZipedFileName + ".zip"; ;
+        var outPath = string.IsNullOrEmpty(ZipedFileName) ? ZipedPath + @"\" + new DirectoryInfo(DirectoryToZip).Name + ".zip" : ZipedPath + @"\" + ZipedFileName + ".zip";
         using (FileStream ZipFile = File.Create(outPath))
         {
             using (var s = new ZipOutputStream(ZipFile))
             {
                 if (IsEncrypt)
-                    s.Password = 123.ToString();
+                    s.Password = "123";
                 ZipSetp(DirectoryToZip, s, "");
             }
         }

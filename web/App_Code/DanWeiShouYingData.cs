@@ -93,19 +93,17 @@ using SqlSugar;
                 GetModelHelper ghelper = new GetModelHelper();
                 foreach (var p in list)
                 {
-                    string path = "";
-                    path = ghelper.ReturnPath(p.wzlj);
-                    string pic = path;
+                    string path = ghelper.ReturnPath(p.wzlj);
                     // The blank 829x1169 bitmap is only a placeholder, disposed before the file
                     // replaces it; when the file is missing the image is skipped and the entry is
                     // still returned.
                     Image photoImage = new Bitmap(829, 1169);
                     try
                     {
-                        if (File.Exists(pic))
+                        if (File.Exists(path))
                         {
                             photoImage.Dispose();
-                            photoImage = Image.FromFile(pic,true);
+                            photoImage = Image.FromFile(path,true);
                             yinZhangHelper.AddWaterPic(photoImage, EPictureType.gz,p.bhurl,isYz == "Y");
                         }
                     }

@@ -228,22 +228,20 @@ public class GetAllTypePictureData
                         //得到网站img地址            
                         GetModelHelper helper = new GetModelHelper();
                         string strMapPath;
-                        string strFileTF;
                         Image img;
                         foreach (Models.T_Shtximg model in picInfo)
                         {
-                            strMapPath = helper.ReturnPath(model.wzjl);
-                            strFileTF = strMapPath;  //实际文件位置 
+                            strMapPath = helper.ReturnPath(model.wzjl);  //实际文件位置
                             // Rows whose file is missing on disk are not stamped but still get a
                             // URL below, so the returned list can point to stamped copies that
                             // were never produced.
-                            if (File.Exists(strFileTF))
+                            if (File.Exists(strMapPath))
                             {
                                 // The image is disposed right after stamping so the file handle is
                                 // released before the next row; the stamping call receives the
                                 // image and phurl, and isYz == "Y" is passed as a flag, any other
                                 // value passes false.
-                                img = Image.FromFile(strFileTF, true);
+                                img = Image.FromFile(strMapPath, true);
                                 try { xx.AddWaterPic(img, EPictureType.shtx, model.phurl, isYz == "Y"); }
                                 finally { img.Dispose(); }
                             }
@@ -283,16 +281,14 @@ public class GetAllTypePictureData
                         YinZhangHelper helper1 = new YinZhangHelper();
                         GetModelHelper helper2 = new GetModelHelper();
                         string strMapPath;
-                        string stMapFile;
                         Image img;
 
                         foreach (Models.fapiaoimg model in picInfo)
                         {
-                            strMapPath = helper2.ReturnPath(model.wzjl);
-                            stMapFile = strMapPath;  //实际文件位置 
-                            if (File.Exists(stMapFile))
+                            strMapPath = helper2.ReturnPath(model.wzjl);  //实际文件位置
+                            if (File.Exists(strMapPath))
                             {
-                                img = Image.FromFile(stMapFile, true);
+                                img = Image.FromFile(strMapPath, true);
 
                                 try { helper1.AddWaterPic(img, EPictureType.fp, model.phurl, isYz == "Y"); }
                                 finally { img.Dispose(); }
@@ -330,16 +326,14 @@ public class GetAllTypePictureData
                         YinZhangHelper helper1 = new YinZhangHelper();
                         GetModelHelper helper2 = new GetModelHelper();
                         string strMapPath;
-                        string stMapFile;
                         Image img;
 
                         foreach (Models.sphwimg model in picInfo)
                         {
-                            strMapPath = helper2.ReturnPath(model.wzlj);
-                            stMapFile = strMapPath;  //实际文件位置 
-                            if (File.Exists(stMapFile))
+                            strMapPath = helper2.ReturnPath(model.wzlj);  //实际文件位置
+                            if (File.Exists(strMapPath))
                             {
-                                img = Image.FromFile(stMapFile, true);
+                                img = Image.FromFile(strMapPath, true);
 
                                 try { helper1.AddWaterPic(img, EPictureType.zjbg, model.phurl, isYz == "Y"); }
                                 finally { img.Dispose(); }

@@ -81,8 +81,7 @@ public class GetImageData
         // The Result is serialized to JSON and then URL-encoded as UTF-8, so the receiver must
         // URL-decode before parsing.
         var str = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-        var endcoder = HttpUtility.UrlEncode(str, Encoding.UTF8);
-        return endcoder;
+        return HttpUtility.UrlEncode(str, Encoding.UTF8);
     }
 
     /// <summary>
@@ -94,7 +93,6 @@ public class GetImageData
     public string GetZjbgZipPath(string djbh, bool isyz, out bool isHave)
     {
         SqlHelper sqlHelper = new SqlHelper();
-        ZipHelperForPic ziphelp = new ZipHelperForPic();
         // Joins order lines to images on product id and batch. Here the batch column on the order
         // side is pihao2, not pihao.
         var productList = sqlHelper.Helper.Queryable<Models.pf_ckmx, Models.sphwimg>((a, b) => a.spid == b.spid && a.pihao2 == b.spph)
@@ -124,7 +122,6 @@ public class GetImageData
     public string GetFpZipPath(string djbh, bool isyz, out bool isHave)
     {
         SqlHelper sqlHelper = new SqlHelper();
-        ZipHelperForPic ziphelp = new ZipHelperForPic();
         var productList = sqlHelper.Helper.Queryable<Models.pf_ckmx, Models.fapiaoimg>((a, b) => a.spid == b.spid && a.pihao == b.pihao)
             .Where((a, b) => a.djbh == djbh && a.is_th == "否")
             .Select((a, b) => new FileModel()
@@ -149,7 +146,6 @@ public class GetImageData
     public string GetShtxZipPath(string djbh, bool isyz, out bool isHave)
     {
         SqlHelper sqlHelper = new SqlHelper();
-        ZipHelperForPic ziphelp = new ZipHelperForPic();
         var productList = sqlHelper.Helper.Queryable<Models.pf_ckmx, Models.T_Shtximg>((a, b) => a.spid == b.spid && a.pihao == b.pihao)
             .Where((a, b) => a.djbh == djbh && a.is_th == "否")
             .Select((a, b) => new FileModel()
@@ -248,7 +244,6 @@ public class GetImageData
     public string GetFpBySpid(string[] spidArr, string[] pihaoArr, bool isyz, out bool isHave)
     {
         SqlHelper sqlHelper = new SqlHelper();
-        ZipHelperForPic ziphelp = new ZipHelperForPic();
         List<FileModel> productAllList = new List<FileModel>();
         for (int i = 0; i < spidArr.Length; i++)
         {
@@ -281,7 +276,6 @@ public class GetImageData
     public string GetShtxBySpid(string[] spidArr, string[] pihaoArr, bool isyz, out bool isHave)
     {
         SqlHelper sqlHelper = new SqlHelper();
-        ZipHelperForPic ziphelp = new ZipHelperForPic();
         List<FileModel> productAllList = new List<FileModel>();
         for (int i = 0; i < spidArr.Length; i++)
         {

@@ -80,7 +80,7 @@ public class GetModelHelper
     /// <returns>返回可用空间大小</returns>  
     public long GetHardDiskFreeSpace(string HardDiskName)
     {
-        long freeSpace = new long();
+        long freeSpace = 0;
 
         HardDiskName += ":\\";
         System.IO.DriveInfo[] drives = System.IO.DriveInfo.GetDrives();

@@ -216,26 +216,22 @@ using System.Web;
         //根据图片列表转换水印并导入指定水印目录
         try
         {
-            //服务器虚拟路径
-            string path = HttpContext.Current.Server.MapPath("~/uploadsp");
-
             YinZhangHelper yin = new YinZhangHelper();
             GetModelHelper getModelHelper = new GetModelHelper();
 
             foreach (var item in model)
             {
 
-                var str = getModelHelper.ReturnPath(item.wzlj);
-                string path1 = str;
+                string path = getModelHelper.ReturnPath(item.wzlj);
                 // This blank bitmap is used only when the file is missing, and in that case no
                 // watermark is written for the item; it is disposed before the file replaces it.
                 Image img = new Bitmap(829, 1169);
                 try
                 {
-                    if (File.Exists(path1))
+                    if (File.Exists(path))
                     {
                         img.Dispose();
-                        img = Image.FromFile(path1, true);
+                        img = Image.FromFile(path, true);
                         // isyz must be exactly "Y" to pass true.
                         yin.AddWaterPic(img, EPictureType.gz, item.bhurl, isyz == "Y");
                     }

@@ -10,8 +10,6 @@ using System.Web;
 /// </summary>
 public class ImageHelper
 {
-    private static string suffix = string.Empty;
-
     /// <summary>
     /// 返回指定的 PixelFormat 数组
     /// 其中包含了所有的 PixelFormat.IndexedXXXX

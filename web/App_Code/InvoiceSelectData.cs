@@ -207,14 +207,13 @@ public class InvoiceSelectData
 
             var model = helper.Helper.Queryable<fapiaoimg>().Where(a => a.wzjl == wzjl).First();
             string path = getModelHelper.ReturnPath(model.wzjl);
-            string p = path;
             helper.Helper.Deleteable<fapiaoimg>().Where(a => spidArr.Contains(a.spid) && a.wzjl == wzjl && a.djbh == djbh).ExecuteCommand();
 
             //当附件表中已经没有该图片信息时，直接删除附件
             int count = helper.Helper.Queryable<fapiaoimg>().Where(a => a.wzjl == wzjl).Count();
-            if (count == 0 && File.Exists(p))
+            if (count == 0 && File.Exists(path))
             {
-                File.Delete(p);
+                File.Delete(path);
             }
             result = true;
             msg = "图片删除成功";
@@ -245,19 +244,17 @@ public class InvoiceSelectData
             YinZhangHelper yinzhang = new YinZhangHelper();
             GetModelHelper getModelHelper = new GetModelHelper();
             string path;
-            string p;
             System.Drawing.Image image;
             foreach (fapiaoimg l in linklist)
             {
                 path = getModelHelper.ReturnPath(l.wzjl);
-                p = path;
                 image = new System.Drawing.Bitmap(829, 1169);
                 try
                 {
-                    if (File.Exists(p))
+                    if (File.Exists(path))
                     {
                         image.Dispose();
-                        image = System.Drawing.Image.FromFile(p, true);
+                        image = System.Drawing.Image.FromFile(path, true);
                         yinzhang.AddWaterPic(image, EPictureType.fp, l.phurl, isYz == "Y");
                     }
                 }

@@ -20,8 +20,7 @@ public class LoginHelper
     {
         SqlHelper sqlHelper = new SqlHelper();
         var data = sqlHelper.Helper.Queryable<cb_User>().Select(it => new { lgnname = it.lgnname }).ToList();
-        object obj = data;
-        return obj;
+        return data;
     }
     /// <summary>
     /// 登陆，检测登录名和密码，返回登录名为指定登录名的列表
@@ -54,8 +53,6 @@ public class LoginHelper
         var temp = sqlHelper.Helper.Queryable<Models.cb_User>().Where(it => it.dzyid == dzyid && it.kl == oldPwd).Count();
         if (temp > 0)
         {
-            tag = 0;
-
             cb_User user = new cb_User();
             user.dzyid = dzyid;
             user.kl = newPwd;

@@ -79,7 +79,7 @@ public class OtherFileData
             file.SaveAs(path + filename);
             int res = sqlHelper.Helper.Insertable(obj).ExecuteCommand();
             msg = res > 0 ? "上传成功" : "上传失败";
-            return res > 0 ? true : false;
+            return res > 0;
         }
         catch (Exception ex)
         {

@@ -161,8 +161,7 @@ public class PiHaoSelectData
             else
             {
                 GetModelHelper getModel = new GetModelHelper();
-                var url = getModel.ReturnPath(wzlj);
-                string imageFilePath = url;
+                string imageFilePath = getModel.ReturnPath(wzlj);
                 if (System.IO.File.Exists(imageFilePath))
                 {
                     System.IO.File.Delete(imageFilePath);
@@ -187,14 +186,11 @@ public class PiHaoSelectData
         var list = helper.Helper.Queryable<sphwimg>().Where(a => a.spid == spid.Trim()&&a.spph==spph.Trim()).ToList();
         try
         {
-            var resultUrl = HttpContext.Current.Server.MapPath("~/upload");
-
             YinZhangHelper helperYz = new YinZhangHelper();
             GetModelHelper getModel = new GetModelHelper();
             foreach (Models.sphwimg img in list)
             {
-                var url = getModel.ReturnPath(img.wzlj);
-                string imageFilePath = url; //没有盖章的图
+                string imageFilePath = getModel.ReturnPath(img.wzlj); //没有盖章的图
                 System.Drawing.Image newImage = new Bitmap(829, 1169);
                 try
                 {

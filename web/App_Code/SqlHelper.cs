@@ -91,7 +91,7 @@ using System.Collections.Specialized;
 
 
             int buffLength2int = file.ContentLength;//上传文件大小
-            return buffLength2int < disk ? true : false;
+            return buffLength2int < disk;
         }
 
 

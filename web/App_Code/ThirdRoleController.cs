@@ -55,7 +55,6 @@ public class ThirdRole
         int count = context.Helper.Queryable<T_ThirdRole>().Where(it => it.UserName == dzyid && it.Password == oldPwd).Count();
         if (count > 0)
         {
-            output = 0;
             T_ThirdRole d = new T_ThirdRole();
             d.UserName = dzyid;
             d.Password = newPwd;

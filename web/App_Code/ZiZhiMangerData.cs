@@ -61,15 +61,13 @@ public class ZiZhiMangerData
     /// </summary>
     public  bool AddZiZhi(EZiZhiType type,string zzbh,string zzname, out string msg)
     {
-        // zzbh is copied into a field of a small object and the query lambdas read it from there.
-        cx cxObj = new cx() { zzbh = zzbh };
         SqlHelper sqlHelper = new SqlHelper();
         switch (type)
         {
             case EZiZhiType.DanWei:
                // Count then insert is two separate statements, so two simultaneous adds of the
                // same zzbh can both pass this check.
-               int  dwOBJSCOUNT = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == cxObj.zzbh).Count();
+               int  dwOBJSCOUNT = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == zzbh).Count();
                 if(dwOBJSCOUNT>0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
@@ -78,7 +76,7 @@ public class ZiZhiMangerData
                 dwzzlx dwobj = new dwzzlx();
                 // A new GUID per row, so zzid never collides even when names repeat.
                 dwobj.zzid = System.Guid.NewGuid().ToString();
-                dwobj.zzbh = cxObj.zzbh;
+                dwobj.zzbh = zzbh;
                 dwobj.zzname = zzname;
                int  addResultDW = sqlHelper.Helper.Insertable<dwzzlx>(dwobj).ExecuteCommand();
                 msg = addResultDW > 0 ? "操作成功" : "操作失败";
@@ -87,7 +85,7 @@ public class ZiZhiMangerData
             case EZiZhiType.GongYingShang:
                 // Checks dwzzlx, the same table as customers, so a zzbh used for customers also
                 // blocks supplier adds.
-                int gysOBJSCOUNT = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == cxObj.zzbh).Count();
+                int gysOBJSCOUNT = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == zzbh).Count();
                 if (gysOBJSCOUNT > 0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
@@ -95,7 +93,7 @@ public class ZiZhiMangerData
                 }
                 dwzzlx gysobj = new dwzzlx();
                 gysobj.zzid = System.Guid.NewGuid().ToString();
-                gysobj.zzbh = cxObj.zzbh;
+                gysobj.zzbh = zzbh;
                 gysobj.zzname = zzname;
                 int addResultGYS = sqlHelper.Helper.Insertable<dwzzlx>(gysobj).ExecuteCommand();
                 msg = addResultGYS > 0 ? "操作成功" : "操作失败";
@@ -103,7 +101,7 @@ public class ZiZhiMangerData
 
             case EZiZhiType.Goods:
 
-                int spOBJSCOUNT = sqlHelper.Helper.Queryable<spzzlx>().Where(a => a.zzbh == cxObj.zzbh).Count();
+                int spOBJSCOUNT = sqlHelper.Helper.Queryable<spzzlx>().Where(a => a.zzbh == zzbh).Count();
                 if (spOBJSCOUNT > 0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
@@ -111,14 +109,14 @@ public class ZiZhiMangerData
                 }
                 spzzlx spobj = new spzzlx();
                 spobj.zzid = System.Guid.NewGuid().ToString();
-                spobj.zzbh = cxObj.zzbh;
+                spobj.zzbh = zzbh;
                 spobj.zzname = zzname;
                 int addResultSP = sqlHelper.Helper.Insertable<spzzlx>(spobj).ExecuteCommand();
                 msg = addResultSP > 0 ? "操作成功" : "操作失败";
                 return addResultSP > 0;
 
             case EZiZhiType.OtherFile:
-                int fOBJSCOUNT = sqlHelper.Helper.Queryable<T_OtherFileType>().Where(a => a.zzbh == cxObj.zzbh).Count();
+                int fOBJSCOUNT = sqlHelper.Helper.Queryable<T_OtherFileType>().Where(a => a.zzbh == zzbh).Count();
                 if (fOBJSCOUNT > 0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
@@ -126,7 +124,7 @@ public class ZiZhiMangerData
                 }
                 T_OtherFileType fileobj = new T_OtherFileType();
                 fileobj.zzid = System.Guid.NewGuid().ToString();
-                fileobj.zzbh = cxObj.zzbh;
+                fileobj.zzbh = zzbh;
                 fileobj.zzname = zzname;
                 int addResultF = sqlHelper.Helper.Insertable<T_OtherFileType>(fileobj).ExecuteCommand();
                 msg = addResultF > 0 ? "操作成功" : "操作失败";
@@ -138,28 +136,18 @@ public class ZiZhiMangerData
         return false;
     }
 
-    private class cx
-    {
-        /// <summary>
-        /// 资质编号
-        /// </summary>
-        public string zzbh;
-    }
-
-
     /// <summary>
     /// Renames a category found by zzid; only zzname changes and zzbh stays fixed.
     /// </summary>
     public bool UpdateZiZhi(EZiZhiType type, string zzname, string zzid, out string msg)
     {
-        cy cyObj = new cy() { zzid = zzid };
         SqlHelper sqlHelper = new SqlHelper();
         switch (type)
         {
             case EZiZhiType.DanWei:
                 // First() throws when no row has this zzid, so an unknown id surfaces as an
                 // exception, not as a false result.
-                dwzzlx dwszObj = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzid == cyObj.zzid).First();
+                dwzzlx dwszObj = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzid == zzid).First();
                 dwszObj.zzname = zzname;
                 // Updates the whole loaded row, so every column is written back with the values
                 // just read.
@@ -169,21 +157,21 @@ public class ZiZhiMangerData
 
 
             case EZiZhiType.GongYingShang:
-                dwzzlx gysszObj = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzid == cyObj.zzid).First();
+                dwzzlx gysszObj = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzid == zzid).First();
                 gysszObj.zzname = zzname;
                 int gysUpdateResult = sqlHelper.Helper.Updateable<dwzzlx>(gysszObj).ExecuteCommand();
                 msg = gysUpdateResult > 0 ? "操作成功" : "操作失败";
                 return gysUpdateResult > 0;
 
             case EZiZhiType.Goods:
-                spzzlx spszObj = sqlHelper.Helper.Queryable<spzzlx>().Where(a => a.zzid == cyObj.zzid).First();
+                spzzlx spszObj = sqlHelper.Helper.Queryable<spzzlx>().Where(a => a.zzid == zzid).First();
                 spszObj.zzname = zzname;
                 int spUpdateResult = sqlHelper.Helper.Updateable<spzzlx>(spszObj).ExecuteCommand();
                 msg = spUpdateResult > 0 ? "操作成功" : "操作失败";
                 return spUpdateResult > 0;
 
             case EZiZhiType.OtherFile:
-                T_OtherFileType fiszObj = sqlHelper.Helper.Queryable<T_OtherFileType>().Where(a => a.zzid == cyObj.zzid).First();
+                T_OtherFileType fiszObj = sqlHelper.Helper.Queryable<T_OtherFileType>().Where(a => a.zzid == zzid).First();
                 fiszObj.zzname = zzname;
                 int fileUpdateResult = sqlHelper.Helper.Updateable<T_OtherFileType>(fiszObj).ExecuteCommand();
                 msg = fileUpdateResult > 0 ? "操作成功" : "操作失败";
@@ -194,22 +182,12 @@ public class ZiZhiMangerData
     }
 
 
-    private class cy
-    {
-        /// <summary>
-        /// 资质ID
-        /// </summary>
-        public string zzid;
-    }
-
     /// <summary>
     /// 删除资质
     /// </summary>
     public bool DeleteZiZhi(EZiZhiType type,string zzid,string zzbh,out string msg)
     {
         // Both keys are needed: scans point at zzbh, while the delete itself goes by zzid.
-        cz czObj = new cz() { zzid = zzid, zzbh = zzbh };
-
         SqlHelper sqlHelper = new SqlHelper();
         int delResult;
         switch (type)
@@ -217,13 +195,13 @@ public class ZiZhiMangerData
             case EZiZhiType.DanWei:
                 // Deletion is refused while any scan still references this zzbh; the check and the
                 // delete are not one transaction.
-                int dwimgCount = sqlHelper.Helper.Queryable<dwimg>().Where(a => a.tplx == czObj.zzbh).Count();
+                int dwimgCount = sqlHelper.Helper.Queryable<dwimg>().Where(a => a.tplx == zzbh).Count();
                 if(dwimgCount>0)
                 {
                     msg = "当前资质存在图片，不能删除";
                     return false;
                 }
-                delResult = sqlHelper.Helper.Deleteable<dwzzlx>().Where(a => a.zzid == czObj.zzid).ExecuteCommand();
+                delResult = sqlHelper.Helper.Deleteable<dwzzlx>().Where(a => a.zzid == zzid).ExecuteCommand();
                 msg = delResult > 0 ? "操作成功" : "操作失败";
                 return delResult > 0;
                
@@ -231,32 +209,32 @@ public class ZiZhiMangerData
             case EZiZhiType.GongYingShang:
                 // Suppliers share the dwimg table with customers, so scans from either side block
                 // the delete.
-                int gysimgCount = sqlHelper.Helper.Queryable<dwimg>().Where(a => a.tplx == czObj.zzbh).Count();
+                int gysimgCount = sqlHelper.Helper.Queryable<dwimg>().Where(a => a.tplx == zzbh).Count();
                 if (gysimgCount > 0)
                 {
                     msg = "当前资质存在图片，不能删除";
                     return false;
                 }
-                delResult = sqlHelper.Helper.Deleteable<dwzzlx>().Where(a => a.zzid == czObj.zzid).ExecuteCommand();
+                delResult = sqlHelper.Helper.Deleteable<dwzzlx>().Where(a => a.zzid == zzid).ExecuteCommand();
                 msg = delResult > 0 ? "操作成功" : "操作失败";
                 return delResult > 0;
 
             case EZiZhiType.Goods:
                 // Goods scans live in spimg and are matched by zzbh, as with customers.
-                int spimgCount = sqlHelper.Helper.Queryable<spimg>().Where(a => a.tplx == czObj.zzbh).Count();
+                int spimgCount = sqlHelper.Helper.Queryable<spimg>().Where(a => a.tplx == zzbh).Count();
                 if (spimgCount > 0)
                 {
                     msg = "当前资质存在图片，不能删除";
                     return false;
                 }
-                delResult = sqlHelper.Helper.Deleteable<spzzlx>().Where(a => a.zzid == czObj.zzid).ExecuteCommand();
+                delResult = sqlHelper.Helper.Deleteable<spzzlx>().Where(a => a.zzid == zzid).ExecuteCommand();
                 msg = delResult > 0 ? "操作成功" : "操作失败";
                 return delResult > 0;
 
             case EZiZhiType.OtherFile:
                 // Other files point at the category by its zzid through Flbh, unlike the other
                 // types, which use zzbh.
-                int fimgCount = sqlHelper.Helper.Queryable<T_OtherFile>().Where(a => a.Flbh == czObj.zzid).Count();
+                int fimgCount = sqlHelper.Helper.Queryable<T_OtherFile>().Where(a => a.Flbh == zzid).Count();
                 if (fimgCount > 0)
                 {
                     msg = "当前资质存在图片，不能删除";
@@ -264,19 +242,11 @@ public class ZiZhiMangerData
                 }
                 // A zero row count, meaning no row had this zzid, reports failure rather than
                 // throwing.
-                delResult = sqlHelper.Helper.Deleteable<T_OtherFileType>().Where(a => a.zzid == czObj.zzid).ExecuteCommand();
+                delResult = sqlHelper.Helper.Deleteable<T_OtherFileType>().Where(a => a.zzid == zzid).ExecuteCommand();
                 msg = delResult > 0 ? "操作成功" : "操作失败";
                 return delResult > 0;
         }
         msg = "传入类型错误";
         return false;
-    }
-    private class cz
-    {
-        /// <summary>
-        /// 资质ID
-        /// </summary>
-        public string zzid;
-        public string zzbh;
     }
 }

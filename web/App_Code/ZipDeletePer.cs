@@ -8,23 +8,7 @@ using System.Threading;
 /// </summary>
 public class ZipDeletePer
 {
-    private class KeyValueModel
-    {
-        internal string Key { get; set; }
-
-        internal string Value { get; set; }
-
-        internal KeyValueModel() { }
-
-        internal KeyValueModel(string key,string value)
-        {
-            Key = key;
-            Value = value;
-        }
-    }
-
     private static Timer ti;
-    private static TimerCallback hi;
 
     public static void Start()
     {

@@ -1,7 +1,5 @@
 namespace Models
 {
-    using System.Runtime.CompilerServices;
-
     public class T_Shtximg : BaseImg
     {
         /// <summary>

@@ -29,22 +29,22 @@ public partial class ShowImage : System.Web.UI.Page
         {
             SqlHelper helper = new SqlHelper();
  
-            DataRow[] dt= helper.Helper.Ado.GetDataTable("exec Proc_Zjgb @type=@type,@bh=@bh,@cont=@cont",
+            DataRow[] rows= helper.Helper.Ado.GetDataTable("exec Proc_Zjgb @type=@type,@bh=@bh,@cont=@cont",
                 new SugarParameter("@type", type ?? ""),
                 new SugarParameter("@bh", bh ?? ""),
                 new SugarParameter("@cont", cont ?? "")).Select();
  
             // Keyed by image path. The same path under two zzbh values throws, and the catch below
             // reports it.
-            Dictionary<string, string> dir = dt.Select(d => new { key = d["zzbh"].ToString(), value = d["wzlj"].ToString() }).Distinct().ToDictionary(d => d.value, d => d.key);
+            Dictionary<string, string> paths = rows.Select(d => new { key = d["zzbh"].ToString(), value = d["wzlj"].ToString() }).Distinct().ToDictionary(d => d.value, d => d.key);
             // One entry per zzbh; a zzbh with two different zzname values throws.
-            Dictionary<string, string> dirTemp = dt.Select(d => new { key = d["zzbh"].ToString(), value = d["zzname"].ToString() }).Distinct().ToDictionary(d => d.key, d => d.value);
+            Dictionary<string, string> categories = rows.Select(d => new { key = d["zzbh"].ToString(), value = d["zzname"].ToString() }).Distinct().ToDictionary(d => d.key, d => d.value);
             StringBuilder sb1 = new StringBuilder();
             int i=1;
             string imgsrc="";
             // The first path becomes the shown image. With no rows the src stays "" and no links
             // are written.
-            foreach (string key in dir.Keys)
+            foreach (string key in paths.Keys)
             {
                 if(i == 1)
                 {
@@ -58,7 +58,7 @@ public partial class ShowImage : System.Web.UI.Page
             imgS.ClientIDMode =System.Web.UI.ClientIDMode.Static;
             imgS.Src = imgsrc;
             StringBuilder sb = new StringBuilder();
-            foreach (KeyValuePair<string, string> pair in dir)
+            foreach (KeyValuePair<string, string> pair in paths)
             {
                 // The class "li" plus zzbh ties each path to its category for filtering.
                 sb.Append("<li class=\"li" + pair.Value + "\">" + pair.Key + "</li>");
@@ -67,7 +67,7 @@ public partial class ShowImage : System.Web.UI.Page
             source.ClientIDMode = ClientIDMode.Static;
             // The empty value stands for all categories.
             StringBuilder sbCmb = new StringBuilder("<select><option value=\"\">全部分类</option>");
-            foreach (KeyValuePair<string, string> pair in dirTemp)
+            foreach (KeyValuePair<string, string> pair in categories)
             {
                 sbCmb.Append("<option value=\"" + pair.Key + "\">" + pair.Value + "</option>");
             }

@@ -93,13 +93,13 @@ public class ZipHelperForPic
             Directory.CreateDirectory(ZipedPath);
 
         var outPath = string.IsNullOrEmpty(ZipedFileName) ? ZipedPath + @"\" + new DirectoryInfo(DirectoryToZip).Name + ".zip" : ZipedPath + @"\" + ZipedFileName + ".zip";
-        using (FileStream ZipFile = File.Create(outPath))
+        using (FileStream zipFileStream = File.Create(outPath))
         {
-            using (var s = new ZipOutputStream(ZipFile))
+            using (var s = new ZipOutputStream(zipFileStream))
             {
                 if (IsEncrypt)
                     s.Password = "123";
-                ZipSetp(DirectoryToZip, s, "");
+                ZipStep(DirectoryToZip, s, "");
             }
         }
     }
@@ -110,7 +110,7 @@ public class ZipHelperForPic
     /// <param name="strDirectory">压缩文件夹路径</param>
     /// <param name="s"></param>
     /// <param name="parentPath">压缩目录的父级目录</param>
-    private void ZipSetp(string strDirectory, ZipOutputStream s, string parentPath)
+    private void ZipStep(string strDirectory, ZipOutputStream s, string parentPath)
     {
         if (strDirectory[strDirectory.Length - 1] != Path.DirectorySeparatorChar)
             strDirectory += Path.DirectorySeparatorChar;
@@ -125,7 +125,7 @@ public class ZipHelperForPic
                 string pPath = parentPath;
                 pPath += file.Substring(file.LastIndexOf("\\") + 1);
                 pPath += "\\";
-                ZipSetp(file, s, pPath);
+                ZipStep(file, s, pPath);
             }
 
             else

@@ -151,7 +151,7 @@ using SqlSugar;
                     msg = "存在相同名称的图片，请重命名后重新上传";
                     isok = false;
                 }
-                else if (helper.isFull(file))
+                else if (helper.HasSpaceFor(file))
                 {
                     // The file is saved under its own name; a name already taken is refused above.
                     file.SaveAs(serverPath + filename);

@@ -124,7 +124,7 @@ public class GetAllTypePictureData
     {
         SqlHelper sqlHelper = new SqlHelper();
         List<PictrueHelper<Models.fapiaoimg>> listFpPic = new List<PictrueHelper<Models.fapiaoimg>>();
-        List<PictrueHelper<Models.T_Shtximg>> listShtxCount = new List<PictrueHelper<Models.T_Shtximg>>();
+        List<PictrueHelper<Models.T_Shtximg>> listShtx = new List<PictrueHelper<Models.T_Shtximg>>();
         List<PictrueHelper<Models.sphwimg>> listZjbg = new List<PictrueHelper<Models.sphwimg>>();
         PictureCount pictureCount = new PictureCount();
         try
@@ -144,7 +144,7 @@ public class GetAllTypePictureData
                         List<Models.T_Shtximg> picInfo = sqlHelper.Helper.Queryable<Models.T_Shtximg>().Where(d => d.spid == spID && d.pihao == pici).ToList();
                         picSource.Count = picInfo.Count;
                         picSource.Source = picInfo;
-                        listShtxCount.Add(picSource);
+                        listShtx.Add(picSource);
                     }
                 }
                 //发票图片
@@ -178,7 +178,7 @@ public class GetAllTypePictureData
             }
             msg = "";
             pictureCount.FaPiao = listFpPic;
-            pictureCount.SuiHuo = listShtxCount;
+            pictureCount.SuiHuo = listShtx;
             pictureCount.Zjbg = listZjbg;
             return pictureCount;
 
@@ -201,7 +201,7 @@ public class GetAllTypePictureData
     {
         SqlHelper sqlHelper = new SqlHelper();
         List<PictrueHelper<Models.fapiaoimg>> listFpPic = new List<PictrueHelper<Models.fapiaoimg>>();
-        List<PictrueHelper<Models.T_Shtximg>> listShtxCount = new List<PictrueHelper<Models.T_Shtximg>>();
+        List<PictrueHelper<Models.T_Shtximg>> listShtx = new List<PictrueHelper<Models.T_Shtximg>>();
         List<PictrueHelper<Models.sphwimg>> listZjbg = new List<PictrueHelper<Models.sphwimg>>();
         PictureCount pictureCount = new PictureCount();
         try
@@ -224,7 +224,7 @@ public class GetAllTypePictureData
                         #region 验证
 
 
-                        YinZhangHelper xx = new YinZhangHelper();
+                        YinZhangHelper yinZhangHelper = new YinZhangHelper();
                         //得到网站img地址            
                         GetModelHelper helper = new GetModelHelper();
                         string strMapPath;
@@ -242,7 +242,7 @@ public class GetAllTypePictureData
                                 // image and phurl, and isYz == "Y" is passed as a flag, any other
                                 // value passes false.
                                 img = Image.FromFile(strMapPath, true);
-                                try { xx.AddWaterPic(img, EPictureType.shtx, model.phurl, isYz == "Y"); }
+                                try { yinZhangHelper.AddWaterPic(img, EPictureType.shtx, model.phurl, isYz == "Y"); }
                                 finally { img.Dispose(); }
                             }
                         }
@@ -260,7 +260,7 @@ public class GetAllTypePictureData
 
                         picSource.Count = picInfo.Count;
                         picSource.Source = picInfo;
-                        listShtxCount.Add(picSource);
+                        listShtx.Add(picSource);
                     }
                 }
                 //发票图片
@@ -278,19 +278,19 @@ public class GetAllTypePictureData
 
                         #region 验证
 
-                        YinZhangHelper helper1 = new YinZhangHelper();
-                        GetModelHelper helper2 = new GetModelHelper();
+                        YinZhangHelper yinZhangHelper = new YinZhangHelper();
+                        GetModelHelper modelHelper = new GetModelHelper();
                         string strMapPath;
                         Image img;
 
                         foreach (Models.fapiaoimg model in picInfo)
                         {
-                            strMapPath = helper2.ReturnPath(model.wzjl);  //实际文件位置
+                            strMapPath = modelHelper.ReturnPath(model.wzjl);  //实际文件位置
                             if (File.Exists(strMapPath))
                             {
                                 img = Image.FromFile(strMapPath, true);
 
-                                try { helper1.AddWaterPic(img, EPictureType.fp, model.phurl, isYz == "Y"); }
+                                try { yinZhangHelper.AddWaterPic(img, EPictureType.fp, model.phurl, isYz == "Y"); }
                                 finally { img.Dispose(); }
                             }
                         }
@@ -323,19 +323,19 @@ public class GetAllTypePictureData
 
                         #region 验证
 
-                        YinZhangHelper helper1 = new YinZhangHelper();
-                        GetModelHelper helper2 = new GetModelHelper();
+                        YinZhangHelper yinZhangHelper = new YinZhangHelper();
+                        GetModelHelper modelHelper = new GetModelHelper();
                         string strMapPath;
                         Image img;
 
                         foreach (Models.sphwimg model in picInfo)
                         {
-                            strMapPath = helper2.ReturnPath(model.wzlj);  //实际文件位置
+                            strMapPath = modelHelper.ReturnPath(model.wzlj);  //实际文件位置
                             if (File.Exists(strMapPath))
                             {
                                 img = Image.FromFile(strMapPath, true);
 
-                                try { helper1.AddWaterPic(img, EPictureType.zjbg, model.phurl, isYz == "Y"); }
+                                try { yinZhangHelper.AddWaterPic(img, EPictureType.zjbg, model.phurl, isYz == "Y"); }
                                 finally { img.Dispose(); }
                             }
                         }
@@ -356,7 +356,7 @@ public class GetAllTypePictureData
             }
             msg = "";
             pictureCount.FaPiao = listFpPic;
-            pictureCount.SuiHuo = listShtxCount;
+            pictureCount.SuiHuo = listShtx;
             pictureCount.Zjbg = listZjbg;
             return pictureCount;
 

@@ -14,14 +14,14 @@ public class GetImageData
 {
     private static readonly object zipLock = new object();
 
-    private string GetZipfile(List<FileModel> listAll, EYinZhangType num, string fileName, bool isyz, out bool isHave)
+    private string GetZipfile(List<FileModel> listAll, EYinZhangType type, string fileName, bool isyz, out bool isHave)
     {
         ZipHelperForPic zip = new ZipHelperForPic();
         // The copy, zip and delete steps share this one fixed CopyFile folder, so one request at a
         // time runs them, and the zip is built before the folder is deleted.
         lock (zipLock)
         {
-            zip.CopyFile(listAll, num, isyz);
+            zip.CopyFile(listAll, type, isyz);
             string fileFolder = HttpRuntime.AppDomainAppPath + @"ZipFolder\";
             string spFolder = HttpRuntime.AppDomainAppPath + @"CopyFile\";
             // Zips the copied images into ZipFolder as fileName plus ".zip", matching the path

@@ -58,7 +58,7 @@ public class GetModelHelper
     /// </summary>
     /// <param name="file"></param>
     /// <returns></returns>
-    public bool isFull(HttpPostedFile file)
+    public bool HasSpaceFor(HttpPostedFile file)
     {
         string strRootPath = HttpRuntime.AppDomainAppPath;
         string pan = strRootPath.Substring(0, strRootPath.IndexOf(":"));

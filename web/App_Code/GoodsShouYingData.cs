@@ -150,7 +150,7 @@ using System.Web;
                 msg = "存在相同名称的图片，请重命名后重新上传";
                 flag = false;
             }
-            else if (helper.isFull(file))
+            else if (helper.HasSpaceFor(file))
             {
                 // The file is written before the row is inserted; a name already taken is refused
                 // above.

@@ -81,12 +81,12 @@ public class ImageHelper
             Directory.CreateDirectory(physicalPath);
         }
 
-        string suffix = System.IO.Path.Combine(webPath, pictureFolder, imgName);
+        string savePath = System.IO.Path.Combine(webPath, pictureFolder, imgName);
 
         //删除原文件
-        if (System.IO.File.Exists(suffix))
+        if (System.IO.File.Exists(savePath))
         {
-            System.IO.File.Delete(suffix);
+            System.IO.File.Delete(savePath);
         }
 
         Ini ini = new Ini(System.Web.HttpContext.Current.Server.MapPath("~/config.ini"));
@@ -139,7 +139,7 @@ public class ImageHelper
                      _yizhang_img.Height, GraphicsUnit.Pixel);
                     gg2.Dispose();
                 }
-                new_yz_image.Save(suffix); new_yz_image.Dispose();
+                new_yz_image.Save(savePath); new_yz_image.Dispose();
             }
             else
             {
@@ -148,7 +148,7 @@ public class ImageHelper
                  _yizhang_img.Width,
                  _yizhang_img.Height, GraphicsUnit.Pixel);
                 ggqsyz.Dispose();
-                b.Save(suffix);
+                b.Save(savePath);
             }
         }
         catch (Exception ex)
@@ -163,6 +163,6 @@ public class ImageHelper
             _yizhang_img.Dispose();
         }
 
-        return suffix;
+        return savePath;
     }
 }

@@ -19,7 +19,7 @@ using System.Runtime.InteropServices;
         }
         public Ini()
         { }
-        public void Writue(string section, string key, string value)
+        public void WriteValue(string section, string key, string value)
         {
             WritePrivateProfileString(section, key, value, this.sPath);
         }

@@ -140,24 +140,24 @@ public class InvoiceSelectData
             SqlHelper helper = new SqlHelper();
             HttpPostedFile fileupload = httpContext.Request.Files[0];
             string picName = Path.GetFileName(fileupload.FileName.Replace('\\', '/'));
-            string floderpath = System.Web.HttpRuntime.AppDomainAppPath + @"upload\"; //filepath 可以自定义
-            if (!System.IO.Directory.Exists(floderpath))
+            string folderPath = System.Web.HttpRuntime.AppDomainAppPath + @"upload\"; //filepath 可以自定义
+            if (!System.IO.Directory.Exists(folderPath))
             {
-                System.IO.Directory.CreateDirectory(floderpath);
+                System.IO.Directory.CreateDirectory(folderPath);
             }
             if (!IsImageFileName(picName))
             {
                 msg = "文件类型不支持，上传失败";
                 result = false;
             }
-            else if (File.Exists(floderpath + picName))
+            else if (File.Exists(folderPath + picName))
             {
                 msg = "存在相同名称的图片，请重命名后重新上传";
                 result = false;
             }
-            else if (helper.isFull(fileupload))
+            else if (helper.HasSpaceFor(fileupload))
             {
-                fileupload.SaveAs(floderpath + picName);
+                fileupload.SaveAs(folderPath + picName);
 
                 int a = helper.Helper.Insertable(list.ToArray()).ExecuteCommand();
                 if (a == list.Count)

@@ -50,8 +50,8 @@ public class LoginHelper
     {
         SqlHelper sqlHelper = new SqlHelper();
         int tag = 0;
-        var temp = sqlHelper.Helper.Queryable<Models.cb_User>().Where(it => it.dzyid == dzyid && it.kl == oldPwd).Count();
-        if (temp > 0)
+        var count = sqlHelper.Helper.Queryable<Models.cb_User>().Where(it => it.dzyid == dzyid && it.kl == oldPwd).Count();
+        if (count > 0)
         {
             cb_User user = new cb_User();
             user.dzyid = dzyid;

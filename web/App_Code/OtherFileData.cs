@@ -65,7 +65,7 @@ public class OtherFileData
                 return false;
             }
             HttpPostedFile file = context.Request.Files[0];
-            if (!sqlHelper.isFull(file))
+            if (!sqlHelper.HasSpaceFor(file))
             {
                 msg = "内存已满，请清理内存后重新上传";
                 return false;

@@ -115,12 +115,12 @@ public class PiHaoSelectData
         var imgList = helper.Helper.Queryable<sphwimg>().Where(d => d.spid == spid).ToList();
         var refdwbhList = batchList.Where(wh => !string.IsNullOrWhiteSpace(wh.refdwbh)).Select(batch => batch.refdwbh).ToList();
         var mchkList = helper.Helper.Queryable<mchk>().Where(d => refdwbhList.Contains(d.dwbh)).ToList();
-        var newlLIst = batchList.GroupBy(d => d.pihao).Select(d => d.Key);
-        var list = newlLIst.Select(d => batchList.First(batch => batch.pihao == d)).ToList().Where(d => newlLIst.Contains(d.pihao))
+        var pihaoKeys = batchList.GroupBy(d => d.pihao).Select(d => d.Key);
+        var list = pihaoKeys.Select(d => batchList.First(batch => batch.pihao == d)).ToList().Where(d => pihaoKeys.Contains(d.pihao))
             .Select(d =>
             {
-                var fm = mchkList.FirstOrDefault(mc => d.refdwbh != null && mc.dwbh.Trim() == d.refdwbh.Trim());
-                var mcName = fm == null ? "" : fm.dwmch;
+                var unit = mchkList.FirstOrDefault(mc => d.refdwbh != null && mc.dwbh.Trim() == d.refdwbh.Trim());
+                var mcName = unit == null ? "" : unit.dwmch;
                 return new
                 {
                     pihao = d.pihao2,
@@ -228,23 +228,23 @@ public class PiHaoSelectData
             SqlHelper helper = new SqlHelper();
             var metaFile = httpContext.Request.Files[0];
             var fileName = Path.GetFileName(metaFile.FileName.Replace('\\', '/'));
-            //path2是图片的存放路径
-            string path2 = System.Web.HttpRuntime.AppDomainAppPath + "upload\\";
-            string savePath = Path.GetFullPath(Path.Combine(path2, fileName));
-            if (string.IsNullOrEmpty(fileName) || !savePath.StartsWith(Path.GetFullPath(path2), StringComparison.OrdinalIgnoreCase))
+            //uploadPath是图片的存放路径
+            string uploadPath = System.Web.HttpRuntime.AppDomainAppPath + "upload\\";
+            string savePath = Path.GetFullPath(Path.Combine(uploadPath, fileName));
+            if (string.IsNullOrEmpty(fileName) || !savePath.StartsWith(Path.GetFullPath(uploadPath), StringComparison.OrdinalIgnoreCase))
             {
                 throw new ArgumentException("文件名无效");
             }
-            if (!System.IO.Directory.Exists(path2))
+            if (!System.IO.Directory.Exists(uploadPath))
             {
-                System.IO.Directory.CreateDirectory(path2);
+                System.IO.Directory.CreateDirectory(uploadPath);
             }
             if (File.Exists(savePath))
             {
                 result = false;
                 msg = "存在相同名称的图片，请重命名后重新上传";
             }
-            else if (helper.isFull(metaFile))
+            else if (helper.HasSpaceFor(metaFile))
             {               
                 metaFile.SaveAs(savePath);
                 helper.Helper.Insertable<sphwimg>(obj).ExecuteCommand();
@@ -270,7 +270,7 @@ public class PiHaoSelectData
         return result;
     }
 
-    public bool UpdateMxSate(Models.jh_rkmx mx,ref Models.jh_rkhz hz, out string msg)
+    public bool UpdateMxState(Models.jh_rkmx mx,ref Models.jh_rkhz hz, out string msg)
     {
         bool success = true;
         try
@@ -316,7 +316,7 @@ public class PiHaoSelectData
         return success;
     }
 
-    public bool UpdateHzSate(Models.jh_rkhz hz, out string msg)
+    public bool UpdateHzState(Models.jh_rkhz hz, out string msg)
     {
         bool success = true;
         try

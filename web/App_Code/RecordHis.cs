@@ -30,7 +30,7 @@ public class RecordHis
             }
             // Every user is loaded once, so the uploader names can be looked up in memory after
             // the main query runs.
-            var dzyidList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
+            var userList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
             // A null list means no product filter was requested, so every scan in the date range
             // is returned. A list that was queried but came back empty goes to the filtered branch
             // instead.
@@ -43,14 +43,14 @@ public class RecordHis
                .Where((a, b) =>SqlFunc.Between(a.rq, start,end)).Select((a, b) => new { a.rq, a.ontime, b.spmch, b.dw, b.shengccj, b.shpgg, b.shpchd, a.spid,a.spph, a.wzlj, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
                 // If no cb_User row has the scan's dzyid, dzyname is an empty string rather than
                 // null.
-                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid, a.spph, a.wzlj, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
+                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid, a.spph, a.wzlj, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
             }
             else
             {
                 msg = "查找成功！";
                 var list = sqlHelper.Helper.Queryable<sphwimg, spkfk>((a, b) => new object[] { JoinType.Left, a.spid == b.spid })
                .Where((a, b) => spidList.Contains(a.spid) && SqlFunc.Between(a.rq, start,end)).Select((a, b) => new { a.rq, a.ontime, b.spmch, b.dw, b.shengccj, b.shpgg, b.shpchd, a.spid, a.spph, a.wzlj, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
-                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid, a.spph, a.wzlj, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
+                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid, a.spph, a.wzlj, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
             }            
         }
         catch (Exception ex)
@@ -79,7 +79,7 @@ public class RecordHis
                 // product name.
                 djbhList = sqlHelper.Helper.Queryable<jh_rkhz>().Where(d => d.djbh.Contains(zjm)).Select(d => d.djbh).ToList();
             }
-            var dzyidList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
+            var userList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
             if (djbhList == null)
             {
                 msg = "查找成功！";
@@ -88,7 +88,7 @@ public class RecordHis
                 var list = sqlHelper.Helper.Queryable<fapiaoimg, jh_rkhz, mchk>((a, b, c) => new object[] { JoinType.Left, a.djbh == b.djbh, JoinType.Left, b.dwbh == c.dwbh })
                .Where((a, b, c) => SqlFunc.Between(a.rq, start, end)).Select((a, b, c) => new { a.rq,a.ontime,b.djbh,b.djbs,b.djlx,b.hsje,c.dwmch,a.wzjl, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
                 return
-                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
+                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
             }
             else
             {
@@ -96,7 +96,7 @@ public class RecordHis
                 var list = sqlHelper.Helper.Queryable<fapiaoimg, jh_rkhz, mchk>((a, b, c) => new object[] { JoinType.Left, a.djbh == b.djbh, JoinType.Left, b.dwbh == c.dwbh })
                .Where((a, b, c) => djbhList.Contains(a.djbh) && SqlFunc.Between(a.rq, start, end)).Select((a, b, c) => new { a.rq, a.ontime, b.djbh, b.djbs, b.djlx, b.hsje, c.dwmch, a.wzjl, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
                 return
-                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
+                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
             }
         }
         catch (Exception ex)
@@ -121,14 +121,14 @@ public class RecordHis
             {
                 djbhList = sqlHelper.Helper.Queryable<jh_rkhz>().Where(d => d.djbh.Contains(zjm)).Select(d => d.djbh).ToList();
             }
-            var dzyidList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
+            var userList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
             if (djbhList == null)
             {
                 msg = "查找成功！";
                 var list = sqlHelper.Helper.Queryable<T_Shtximg, jh_rkhz, mchk>((a, b, c) => new object[] { JoinType.Left, a.djbh == b.djbh, JoinType.Left, b.dwbh == c.dwbh })
                .Where((a, b, c) => SqlFunc.Between(a.rq, start, end)).Select((a, b, c) => new { a.rq, a.ontime, b.djbh, b.djbs, b.djlx, b.hsje, c.dwmch, a.wzjl, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
                 return
-                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
+                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
             }
             else
             {
@@ -136,7 +136,7 @@ public class RecordHis
                 var list = sqlHelper.Helper.Queryable<T_Shtximg, jh_rkhz, mchk>((a, b, c) => new object[] { JoinType.Left, a.djbh == b.djbh, JoinType.Left, b.dwbh == c.dwbh })
                .Where((a, b, c) => djbhList.Contains(a.djbh) && SqlFunc.Between(a.rq, start, end)).Select((a, b, c) => new { a.rq, a.ontime, b.djbh, b.djbs, b.djlx, b.hsje, c.dwmch, a.wzjl, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
                 return
-                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
+                list.Select(a => new { a.rq, a.ontime, a.djbh, a.dwmch, a.djbs, a.djlx, a.hsje, a.wzjl, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).Distinct().ToList();
             }
         }
         catch (Exception ex)
@@ -162,20 +162,20 @@ public class RecordHis
             {
                 spidList = sqlHelper.Helper.Queryable<spkfk>().Where(d => (SqlFunc.IsNullOrEmpty(zjm) || d.spmch.Contains(zjm) || d.zjm.Contains(zjm)) && (SqlFunc.IsNullOrEmpty(sccj) || d.shengccj.Contains(sccj))).Select(d => d.spid).ToList();
             }
-            var dzyidList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
+            var userList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
             if (spidList == null)
             {
                 msg = "查找成功！";
                 var list = sqlHelper.Helper.Queryable<spimg, spkfk>((a, b) => new object[] { JoinType.Left, a.spid == b.spid })
                .Where((a, b) => SqlFunc.Between(a.rq, start, end)).Select((a, b) => new { a.rq, a.ontime, b.spmch, b.dw, b.shengccj, b.shpgg, b.shpchd, a.spid, a.wzlj, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
-                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid, a.wzlj, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
+                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid, a.wzlj, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
             }
             else
             {
                 msg = "查找成功！";
                 var list = sqlHelper.Helper.Queryable<spimg, spkfk>((a, b) => new object[] { JoinType.Left, a.spid == b.spid })
                .Where((a, b) => spidList.Contains(a.spid) && SqlFunc.Between(a.rq, start, end)).Select((a, b) => new { a.rq,a.ontime, b.spmch, b.dw, b.shengccj, b.shpgg, b.shpchd, a.spid, a.wzlj, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
-                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid,a.wzlj, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
+                return list.Select(a => new { a.rq, a.ontime, a.spmch, a.dw, a.shengccj, a.shpgg, a.shpchd, a.spid,a.wzlj, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
             }
         }
         catch (Exception ex)
@@ -201,7 +201,7 @@ public class RecordHis
                 // Collects yjbh rather than an id, because dwimg links to mchk_hz through yjbh.
                 dwList = sqlHelper.Helper.Queryable<mchk_hz>().Where(d => d.dwmch.Contains(zjm)||d.zjm.Contains(zjm)).Select(d => d.yjbh).ToList();
             }
-            var dzyidList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
+            var userList = sqlHelper.Helper.Queryable<cb_User>().ToList();//此处可能会有性能问题
             if (dwList == null)
             {
                 msg = "查找成功！";
@@ -209,14 +209,14 @@ public class RecordHis
                 // customer columns are null, including yjbh, which is taken from b.
                 var list = sqlHelper.Helper.Queryable<dwimg, mchk_hz>((a, b) => new object[] { JoinType.Left, a.yjbh == b.yjbh })
                .Where((a, b) => SqlFunc.Between(a.rq, start, end)).Select((a, b) => new {a.rq,a.ontime, b.dwmch,b.ywy,b.kehufl,b.kehulb, b.yjbh, a.wzlj, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
-                return list.Select(a => new { a.rq, a.ontime, a.dwmch, a.yjbh, a.ywy, a.kehufl, a.kehulb, a.wzlj, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
+                return list.Select(a => new { a.rq, a.ontime, a.dwmch, a.yjbh, a.ywy, a.kehufl, a.kehulb, a.wzlj, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
             }
             else
             {
                 msg = "查找成功！";
                 var list = sqlHelper.Helper.Queryable<dwimg, mchk_hz>((a, b) => new object[] { JoinType.Left, a.yjbh == b.yjbh})
                .Where((a, b) => dwList.Contains(a.yjbh) && SqlFunc.Between(a.rq, start, end)).Select((a, b) => new { a.rq, a.ontime, b.dwmch, b.ywy, b.kehufl, b.kehulb, b.yjbh, a.wzlj, a.dzyid }).OrderBy("rq desc,ontime desc").ToList();
-                return list.Select(a => new { a.rq, a.ontime, a.dwmch, a.yjbh, a.ywy, a.kehufl, a.kehulb, a.wzlj, dzyname = dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : dzyidList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
+                return list.Select(a => new { a.rq, a.ontime, a.dwmch, a.yjbh, a.ywy, a.kehufl, a.kehulb, a.wzlj, dzyname = userList.FirstOrDefault(s => s.dzyid == a.dzyid) == null ? "" : userList.FirstOrDefault(s => s.dzyid == a.dzyid).dzyname }).ToList();
             }
         }
         catch (Exception ex)

@@ -89,8 +89,8 @@ public class RoleHelperData
     {
         SqlHelper helper = new SqlHelper();
         // A role that still has members is never deleted; membership rows must be removed first.
-        var model = helper.Helper.Queryable<Models.T_RoleAndUser>().Where(a => a.Jsid == roleId).Count();
-        if (model <= 0)
+        var memberCount = helper.Helper.Queryable<Models.T_RoleAndUser>().Where(a => a.Jsid == roleId).Count();
+        if (memberCount <= 0)
         {
             int count = helper.Helper.Deleteable<T_JueSe>().Where(a => a.Jsid == roleId).ExecuteCommand();
             msg = count > 0 ? "操作成功" : "操作失败";

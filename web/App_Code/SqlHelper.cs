@@ -26,11 +26,11 @@ using System.Collections.Specialized;
             get
             {
                 string path = System.Web.HttpRuntime.AppDomainAppPath + "config.ini";
-                Ini inix = new Ini(path);
-                string ip = inix.ReadValue("setting", "ip");
-                string dbname = inix.ReadValue("setting", "dbname");
-                string lgname = inix.ReadValue("setting", "lgname");
-                string lgpwd = inix.ReadValue("setting", "lgpwd");
+                Ini ini = new Ini(path);
+                string ip = ini.ReadValue("setting", "ip");
+                string dbname = ini.ReadValue("setting", "dbname");
+                string lgname = ini.ReadValue("setting", "lgname");
+                string lgpwd = ini.ReadValue("setting", "lgpwd");
                 string connectionstring = "Data Source=" + ip + ";Initial Catalog=" + dbname + ";Persist Security Info=True;User ID=" + lgname + ";Password=" + lgpwd + ";";
 
                 return new SqlSugarClient(new ConnectionConfig()
@@ -74,7 +74,7 @@ using System.Collections.Specialized;
         /// True only when the upload is strictly smaller than the free space on the drive (or the
         /// mount) holding the application root.
         /// </summary>
-        public bool isFull(HttpPostedFile file)
+        public bool HasSpaceFor(HttpPostedFile file)
         {
 
             string BaseDir = System.Web.HttpRuntime.AppDomainAppPath;//磁盘路径
@@ -90,8 +90,8 @@ using System.Collections.Specialized;
             }
 
 
-            int buffLength2int = file.ContentLength;//上传文件大小
-            return buffLength2int < disk;
+            int length = file.ContentLength;//上传文件大小
+            return length < disk;
         }
 
 
@@ -113,7 +113,7 @@ using System.Collections.Specialized;
                     freeSpace = drive.TotalFreeSpace;
                 }
             }
-            // Returns 0 when no drive matches, so isFull then reports false for every file.
+            // Returns 0 when no drive matches, so HasSpaceFor then reports false for every file.
             return freeSpace;
         }
     }

@@ -12,10 +12,10 @@ using Models;
 public class SuiHuoTongXingData
 {
     /// <summary>
-    /// 此方法用于上传发票信息
+    /// 此方法用于上传随货同行图片
     /// </summary>
     /// <returns></returns>
-    public bool UploadPic(HttpContext httpContext,T_Shtximg fapiao ,out string msg)
+    public bool UploadPic(HttpContext httpContext,T_Shtximg shtx ,out string msg)
     {
         bool reState = false;
         try
@@ -38,10 +38,10 @@ public class SuiHuoTongXingData
                 msg = "存在相同名称的图片，请重命名后重新上传";
                 reState = false;
             }
-            else if (sH.isFull(file))
+            else if (sH.HasSpaceFor(file))
             {
                 file.SaveAs(path + fileName);
-                int row = sH.Helper.Insertable(fapiao).ExecuteCommand();
+                int row = sH.Helper.Insertable(shtx).ExecuteCommand();
                 if (row > 0)
                 {
                     msg = "图片上传成功";
@@ -69,10 +69,10 @@ public class SuiHuoTongXingData
         return reState;
     }
     /// <summary>
-    /// 此方法用于上传发票信息
+    /// 此方法用于上传随货同行图片
     /// </summary>
     /// <returns></returns>
-    public bool UploadPic(HttpContext httpContext, List<T_Shtximg> fapiao, out string msg)
+    public bool UploadPic(HttpContext httpContext, List<T_Shtximg> shtxList, out string msg)
     {
         bool reState = false;
         try
@@ -96,11 +96,11 @@ public class SuiHuoTongXingData
                 msg = "存在相同名称的图片，请重命名后重新上传";
                 reState = false;
             }
-            else if (sH.isFull(file))
+            else if (sH.HasSpaceFor(file))
             {
                 file.SaveAs(path + fileName);
 
-                int row = sH.Helper.Insertable(fapiao).ExecuteCommand();
+                int row = sH.Helper.Insertable(shtxList).ExecuteCommand();
                 if (row > 0)
                 {
                     msg = "图片上传成功";

@@ -47,19 +47,19 @@ public class ThirdRole
     /// <param name="oldPwd"></param>
     /// <param name="newPwd"></param>
     /// <returns></returns>
-    public int ChangePwd(string oldPwd, string newPwd, string dzyid)
+    public int ChangePwd(string oldPwd, string newPwd, string lgname)
     {
 
         SqlHelper context = new SqlHelper();
         int output = 0;
-        int count = context.Helper.Queryable<T_ThirdRole>().Where(it => it.UserName == dzyid && it.Password == oldPwd).Count();
+        int count = context.Helper.Queryable<T_ThirdRole>().Where(it => it.UserName == lgname && it.Password == oldPwd).Count();
         if (count > 0)
         {
             T_ThirdRole d = new T_ThirdRole();
-            d.UserName = dzyid;
+            d.UserName = lgname;
             d.Password = newPwd;
 
-            output = context.Helper.Updateable<T_ThirdRole>(d).UpdateColumns(it => new { it.Password }).Where(it => it.UserName == dzyid).ExecuteCommand();
+            output = context.Helper.Updateable<T_ThirdRole>(d).UpdateColumns(it => new { it.Password }).Where(it => it.UserName == lgname).ExecuteCommand();
             if (output > 0)
             {
                 output = 1;

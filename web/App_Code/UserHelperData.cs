@@ -21,10 +21,10 @@ public class UserHelperData
     /// <returns></returns>
     public object GetAllUser(string zjm)
     {
-        SqlHelper helpto = new SqlHelper();
+        SqlHelper helper = new SqlHelper();
         // Matches when either the display name or the zjm column contains the text; an empty
         // string matches every user, and a null value is not guarded here.
-        List<Models.cb_User> list = helpto.Helper.Queryable<cb_User>().Where(a => a.dzyname.Contains(zjm) || a.zjm.Contains(zjm)).ToList();
+        List<Models.cb_User> list = helper.Helper.Queryable<cb_User>().Where(a => a.dzyname.Contains(zjm) || a.zjm.Contains(zjm)).ToList();
         return list;
     }
     /// <summary>

@@ -67,8 +67,8 @@ public class ZiZhiMangerData
             case EZiZhiType.DanWei:
                // Count then insert is two separate statements, so two simultaneous adds of the
                // same zzbh can both pass this check.
-               int  dwOBJSCOUNT = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == zzbh).Count();
-                if(dwOBJSCOUNT>0)
+               int  dwCount = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == zzbh).Count();
+                if(dwCount>0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
                     return false;
@@ -85,8 +85,8 @@ public class ZiZhiMangerData
             case EZiZhiType.GongYingShang:
                 // Checks dwzzlx, the same table as customers, so a zzbh used for customers also
                 // blocks supplier adds.
-                int gysOBJSCOUNT = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == zzbh).Count();
-                if (gysOBJSCOUNT > 0)
+                int gysCount = sqlHelper.Helper.Queryable<dwzzlx>().Where(a => a.zzbh == zzbh).Count();
+                if (gysCount > 0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
                     return false;
@@ -101,8 +101,8 @@ public class ZiZhiMangerData
 
             case EZiZhiType.Goods:
 
-                int spOBJSCOUNT = sqlHelper.Helper.Queryable<spzzlx>().Where(a => a.zzbh == zzbh).Count();
-                if (spOBJSCOUNT > 0)
+                int spCount = sqlHelper.Helper.Queryable<spzzlx>().Where(a => a.zzbh == zzbh).Count();
+                if (spCount > 0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
                     return false;
@@ -116,8 +116,8 @@ public class ZiZhiMangerData
                 return addResultSP > 0;
 
             case EZiZhiType.OtherFile:
-                int fOBJSCOUNT = sqlHelper.Helper.Queryable<T_OtherFileType>().Where(a => a.zzbh == zzbh).Count();
-                if (fOBJSCOUNT > 0)
+                int fileCount = sqlHelper.Helper.Queryable<T_OtherFileType>().Where(a => a.zzbh == zzbh).Count();
+                if (fileCount > 0)
                 {
                     msg = "当前资质编号已存在不能重复添加。";
                     return false;

@@ -8,14 +8,14 @@ using System.Threading;
 /// </summary>
 public class ZipDeletePer
 {
-    private static Timer ti;
+    private static Timer timer;
 
     public static void Start()
     {
         // The timer is kept in a static field so it stays referenced and keeps firing.
-        ti = new Timer((d) =>
+        timer = new Timer((d) =>
         {
-            DateTime d2 = DateTime.Now.AddDays(-1);
+            DateTime oneDayAgo = DateTime.Now.AddDays(-1);
 
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZipFolder");
             if (Directory.Exists(path))
@@ -28,8 +28,8 @@ public class ZipDeletePer
                         // Expects names like "x_yyyyMMddHHmmssfff.zip" (GetImageData); names
                         // without an underscore or with an unparsable time throw and are skipped
                         // by the empty catch.
-                        string fileName = Path.GetFileNameWithoutExtension(fileinfo.Name).Split('_')[1];
-                        if (DateTime.ParseExact(fileName, "yyyyMMddHHmmssfff", null) <= d2)
+                        string stamp = Path.GetFileNameWithoutExtension(fileinfo.Name).Split('_')[1];
+                        if (DateTime.ParseExact(stamp, "yyyyMMddHHmmssfff", null) <= oneDayAgo)
                         {
                             fileinfo.Delete();
                         }
@@ -40,7 +40,7 @@ public class ZipDeletePer
         });
 
         // First run is immediate (due time 0), then every 3,600,000 ms, i.e. once an hour.
-        ti.Change(0, 3600000);
+        timer.Change(0, 3600000);
     }
 
     public static void Write(string title, string msg)

@@ -51,11 +51,11 @@ public class PiHaoHandler : IHttpHandler
                     break;
                 case Etype.UpdateMx:
                     Models.jh_rkhz hz = null;
-                    ok = pihao.UpdateMxSate(new Models.jh_rkmx { djbh = select.djbh, spid = select.spid, pihao = select.pihao, is_sc = select.is_sc }, ref hz, out msg);
+                    ok = pihao.UpdateMxState(new Models.jh_rkmx { djbh = select.djbh, spid = select.spid, pihao = select.pihao, is_sc = select.is_sc }, ref hz, out msg);
                     data = hz;
                     break;
                 case Etype.UpdateHz:
-                    ok = pihao.UpdateHzSate(new Models.jh_rkhz { djbh = select.djbh, is_sc = select.is_sc }, out msg);
+                    ok = pihao.UpdateHzState(new Models.jh_rkhz { djbh = select.djbh, is_sc = select.is_sc }, out msg);
                     break;
                 case Etype.ZjbgHis:
                     data = his.GetZjbgHis(select.zjm, "", select.startTime, select.endTime, out msg);

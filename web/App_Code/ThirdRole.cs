@@ -7,7 +7,7 @@ using System.Web;
 using Models;
 
 /// <summary>
-/// ThirdRoleController 的摘要说明
+/// ThirdRole 的摘要说明
 /// </summary>
 public class ThirdRole
 {

@@ -32,7 +32,7 @@ public class AutoPrintData
             {
                 case EImgType.zjbg:
 
-                    #region [取出珍检报告 返回视图页面]
+                    #region [取出质检报告 返回视图页面]
                     // Only non-returned lines (is_th == "否") of order djbh are kept; lines with no
                     // matching quality-report image drop out of the inner join.
                     var zjbgResult = sqlhelper.Helper.Queryable<Models.pf_ckmx, Models.sphwimg, Models.spkfk,Models.pf_ckhz,Models.mchk>(
@@ -98,7 +98,7 @@ public class AutoPrintData
                     #endregion
                     break;
                 case EImgType.shtx:
-                    #region [取出收货条形 返回视图页面]
+                    #region [取出随货同行 返回视图页面]
                     // Finds the distinct inbound order numbers whose lines share product and batch
                     // with this outbound order's lines.
                     var shtxResult = sqlhelper.Helper.Queryable<Models.pf_ckmx, Models.jh_rkmx>

@@ -28,7 +28,7 @@ public class AutoPrintData_N
         List<string> list = new List<string>();
         SqlHelper helper = new SqlHelper();
         YinZhangHelper yz = new YinZhangHelper();
-        GetModelHelper helper1 = new GetModelHelper();
+        GetModelHelper modelHelper = new GetModelHelper();
 
         foreach (EImgType t in type)
         {
@@ -40,10 +40,10 @@ public class AutoPrintData_N
                 var list1 = helper.Helper.Queryable<pf_ckmx, sphwimg>((a, b) => a.spid == b.spid && a.pihao2 == b.spph).Where((a, b) => a.djbh == djbh && a.is_th == "否").Select((a, b) => new {
                     wzlj = b.wzlj, phurl = b.phurl
                 }).ToList();
-                string ip = helper1.ReturnIp() + "zjbgPic/";
+                string ip = modelHelper.ReturnIp() + "zjbgPic/";
                 foreach (var p in list1)
                 {
-                    string path = helper1.ReturnPath(p.wzlj);
+                    string path = modelHelper.ReturnPath(p.wzlj);
                     //添加水印
                     if (System.IO.File.Exists(path))
                     {
@@ -67,10 +67,10 @@ public class AutoPrintData_N
                 var list2 = helper.Helper.Queryable<pf_ckmx, fapiaoimg>((a, b) => a.spid == b.spid && a.pihao == b.pihao).Where((a, b) => a.djbh == djbh && a.is_th == "否").Select((a, b) => new {
                     wzlj = b.wzjl, phurl = b.phurl
                 }).ToList();
-                string ip = helper1.ReturnIp() + "fpPic/";
+                string ip = modelHelper.ReturnIp() + "fpPic/";
                 foreach (var p in list2)
                 {
-                    string path = helper1.ReturnPath(p.wzlj);
+                    string path = modelHelper.ReturnPath(p.wzlj);
                     //添加水印
                     if (System.IO.File.Exists(path))
                     {
@@ -82,7 +82,7 @@ public class AutoPrintData_N
                     list.Add(ip + p.phurl);
                 }
             }
-            //授权通知
+            //随货同行
             else if (t == EImgType.shtx)
             {
                 // Finds the receiving documents that supplied this shipment's batches, ignoring
@@ -90,20 +90,20 @@ public class AutoPrintData_N
                 var list3 = helper.Helper.Queryable<pf_ckmx, jh_rkmx>((a, b) => a.spid == b.spid && a.pihao == b.pihao).Where((a, b) => a.djbh == djbh && a.is_th == "否" && b.is_th == "否").GroupBy((a, b) => b.djbh).Select((a, b) => new {
                     djbh = b.djbh
                 }).ToList();
-                List<string> arry = new List<string>();
+                List<string> djbhList = new List<string>();
                 foreach (var i in list3)
                 {
-                    arry.Add(i.djbh);
+                    djbhList.Add(i.djbh);
                 }
-                // An empty list of receiving documents yields no authorization images.
-                var list4 = helper.Helper.Queryable<T_Shtximg>().In(a => a.djbh, arry.ToArray()).Select(a => new {
+                // An empty list of receiving documents yields no delivery-note images.
+                var list4 = helper.Helper.Queryable<T_Shtximg>().In(a => a.djbh, djbhList.ToArray()).Select(a => new {
                     wzlj = a.wzjl,
                     phurl = a.phurl
                 }).ToList();
-                string ip = helper1.ReturnIp() + "shtxPic/";
+                string ip = modelHelper.ReturnIp() + "shtxPic/";
                 foreach (var p in list4)
                 {
-                    string path = helper1.ReturnPath(p.wzlj);
+                    string path = modelHelper.ReturnPath(p.wzlj);
                     //添加水印
                     if (System.IO.File.Exists(path))
                     {

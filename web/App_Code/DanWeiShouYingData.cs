@@ -120,8 +120,8 @@ using SqlSugar;
             {
                 msg = "图片操作失败" + ex.Message;
             }
-            GetModelHelper helper2 = new GetModelHelper();
-            string ip = helper2.ReturnIp();
+            GetModelHelper modelHelper = new GetModelHelper();
+            string ip = modelHelper.ReturnIp();
             ip = ip + "syPic/";
             return list.Select(a => new { path = ip + a.bhurl }).ToList();
         }

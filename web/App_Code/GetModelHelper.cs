@@ -111,12 +111,12 @@ public class GetModelHelper
     public string ReturnPath(string url)
     {
         url = url.Replace("http://", "").Replace("https://", "");
-        System.Text.RegularExpressions.Regex rNum = new System.Text.RegularExpressions.Regex(@"(\d{2,3}([.]\d{1,3}){3}|localhost):\d{2,5}");
-        var ip = rNum.Match(url).ToString();
+        System.Text.RegularExpressions.Regex hostPort = new System.Text.RegularExpressions.Regex(@"(\d{2,3}([.]\d{1,3}){3}|localhost):\d{2,5}");
+        var ip = hostPort.Match(url).ToString();
         string filePath = HttpRuntime.AppDomainAppPath + "config.ini";
-        Ini fh = new Ini(filePath);
-        string code = fh.ReadValue("Setting", ip);
-        code = rNum.Replace(url, code);
+        Ini ini = new Ini(filePath);
+        string code = ini.ReadValue("Setting", ip);
+        code = hostPort.Replace(url, code);
         code = code.Replace('/', Path.DirectorySeparatorChar);
         return code;
     }
